@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class AndroidData
+{
+	
+	public static string GetUdid(){
+		return WebMediator.GetUuid();
+	}
+}

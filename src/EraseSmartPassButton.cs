@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class EraseSmartPassButton : MonoBehaviour
+{
+	void Awake ()
+	{
+	}
+}

@@ -1,0 +1,22 @@
+using System;
+using UnityEngine;
+
+public class FriendManager : MonoBehaviour {
+	
+	static int _loginFriendNum = 0;
+	public static event Action _friendUpdateEvent;
+	public static int loginFriendNum {
+		get {
+			return _loginFriendNum;
+		}
+		set {
+			// The event fires before the field changes and only when the value differs; with no
+			// subscribers the invocation throws.
+			if (_loginFriendNum != value) {
+				//フレンド数更新通知
+				_friendUpdateEvent();
+			}
+			_loginFriendNum = value;
+		}
+	}
+}

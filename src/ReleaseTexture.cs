@@ -1,0 +1,13 @@
+using UnityEngine;
+public class ReleaseTexture : MonoBehaviour {
+    /// <summary>
+    /// Destroying the object does not free the texture it shows, so the main texture is destroyed
+    /// here.
+    /// </summary>
+    private void OnDestroy() {
+        MeshRenderer mr = gameObject.GetComponent<MeshRenderer>();
+        if (mr){
+            Destroy(mr.material.mainTexture);
+        }
+    }
+}
