@@ -67,6 +67,13 @@ public static class Debug {
 	}
 	
 	[Conditional("Log")]
+	public static void DrawRay(UnityEngine.Vector3 start, UnityEngine.Vector3 dir, UnityEngine.Color color) {
+		if(IsEnable()) {
+			global::UnityEngine.Debug.DrawRay(start, dir, color);
+		}
+	}
+	
+	[Conditional("Log")]
 	public static void Assert(bool condition) {
 		if(IsEnable()) {
 		}

@@ -86,7 +86,7 @@ public class Native : MonoBehaviour {
         if(Native.onIPhone){
             _SetGlobals("api.game.example", imagesUrl, "http://api.game.example:3003", "SHARED_SECRET_PLACEHOLDER");
         }
-        Global.SetGlobals("api.game.example", imagesUrl, "http://api.game.example:3003", "SHARED_SECRET_PLACEHOLDER");
+        Global.SetGlobals(PlayerPrefs.GetString("ApiDomain", "api.game.example"), imagesUrl, PlayerPrefs.GetString("KansenURL", "http://api.game.example:3003"), "SHARED_SECRET_PLACEHOLDER");
     }
 
     [Conditional("TestServer")]
@@ -272,19 +272,19 @@ public class Native : MonoBehaviour {
     }
 
     public static string GetGoldenHost() {
-        return "match.game.example";
+        return PlayerPrefs.GetString("GoldenHost", "match.game.example");
     }
 
     public static int GetGoldenPort() {
-        return 3001;
+        return PlayerPrefs.GetInt("GoldenPort", 3001);
     }
 
     public static string GetSoundURL() {
-        return "http://sound.game.example";
+        return PlayerPrefs.GetString("SoundURL", "http://sound.game.example");
     }
 
     public static string GetImagesURL() {
-        return "http://images.game.example";
+        return PlayerPrefs.GetString("ImagesURL", "http://images.game.example");
     }
 
     public static void ShowGameResultInfo(){

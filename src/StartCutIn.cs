@@ -124,7 +124,7 @@ public class StartCutIn : MonoBehaviour
                 int? color = GlobalManager.GetColor();
                 if( color != null )
                 {
-                    Voice.Play( color == 0 ? Voice.List.ClockInBlack : Voice.List.ClockInWhite );
+                    Voice.Play( color == 0 ? Voice.List.Start_sente : Voice.List.Start_gote );
                 }
                 break;
 

@@ -5,13 +5,11 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 
 
-public class Utility  {
+public static class Utility  {
 
     public enum GCMode{
         Normal = 0,
         Force = 1
-    }
-    public Utility() {
     }
 
     
@@ -26,7 +24,7 @@ public class Utility  {
             throw new Exception("path:" + filePath + "SetTexture");
         }
     }
-    public static void Setexture(GameObject go, string filePath) {
+    public static void SetTexture(this GameObject go, string filePath) {
         SetTexture(go, filePath, true);
     }
 

@@ -15,11 +15,11 @@ namespace PonanzaQuartette.Search
         private const int Scale = 128;
 
         /// <summary>
-        /// Indexed [king square][piece square]; the inner value falls from 7*128/36 = 24 when the
+        /// Indexed [king square][MakeList index]; the inner value falls from 7*128/36 = 24 when the
         /// two squares share a file or rank down to 0 six squares apart on both axes.
         /// </summary>
         private static readonly int[][] simpleWeight = (from i in Enumerable.Range(0, 90) // i = kingsq
-                                               select (from j in Enumerable.Range(0, 81) // j = kp_sq
+                                               select (from j in Enumerable.Range(0, Piece1IndexMax) // j = kp index
                                                        let x = Coord.X(i)
                                                        let y = Coord.Y(i)
                                                        let p = Coord.X(j)
@@ -213,11 +213,11 @@ namespace PonanzaQuartette.Search
             {
                 var piece = pos[sq];
                 if (piece == 24 && c == Color.Black)
-                    Blist[bi++] = bBoardIndex[piece] + Convert(sq, false, leftHasCastled);
+                    Blist[bi++] = bBoardIndex[Piece.Abs(piece)] + Convert(sq, false, leftHasCastled);
                 else if (piece != 24)
                 {
-                    Blist[bi++] = bBoardIndex[piece] + Convert(sq, false, leftHasCastled);
-                    Wlist[wi++] = wBoardIndex[piece] + Convert(sq, true, rightHasCastled);
+                    Blist[bi++] = bBoardIndex[Piece.Abs(piece)] + Convert(sq, false, leftHasCastled);
+                    Wlist[wi++] = wBoardIndex[Piece.Abs(piece)] + Convert(sq, true, rightHasCastled);
                 }
             }
 

@@ -1,0 +1,8 @@
+// Stand-in for the NGUI plug-in: the label the scripts write to.
+using UnityEngine;
+
+public class UILabel : MonoBehaviour
+{
+    public string text = string.Empty;
+    public Color color = Color.white;
+}
