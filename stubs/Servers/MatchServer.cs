@@ -542,7 +542,7 @@ namespace Servers
                         return false;
                     }
                 }
-                if (line != "PONG") Console.WriteLine("match #{0} > {1}", Id, line.Length > 200 ? line.Substring(0, 200) + "..." : line);
+                if (line != "PONG") Console.WriteLine("match #{0} > {1}", Id, line.Length > 240 ? line.Substring(0, 150) + " ... " + line.Substring(line.Length - 85) : line);
                 return true;
             }
 

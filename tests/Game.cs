@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the client as the example does, with its own PlayerPrefs file, and keeps what the device shows.</summary>
+public class Game : IDisposable
+{
+    public readonly Host Host = new Host();
+    public readonly List<string> Lines = new List<string>();
+
+    public Game(bool local = false)
+    {
+        PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "shogi-tests-" + Guid.NewGuid() + ".json");
+        PlayerPrefs.Reload();
+        Runtime.Reset();
+        WebMediator.Reset();
+        Runtime.Output = line => Lines.Add(line);
+        if (local) Host.PointAtThisMachine("127.0.0.1");
+        Host.Start();
+        Host.Run(0.5f);
+    }
+
+    public void Run(float seconds) { Host.Run(seconds); }
+    public void Do(string command) { Host.Command(command); Host.Run(0.1f); }
+
+    /// <summary>Runs frames until the condition holds, failing after the given seconds of game time.</summary>
+    public void Until(Func<bool> condition, float seconds = 20)
+    {
+        for (float t = 0; !condition(); t += 0.1f)
+        {
+            Assert.True(t < seconds, "timed out; last lines: " + string.Join(" / ", Lines.Skip(Math.Max(0, Lines.Count - 8))));
+            Host.Run(0.1f);
+        }
+    }
+
+    public bool Saw(string text) { return Lines.Any(l => l.Contains(text)); }
+
+    public void Dispose()
+    {
+        Host.Quit();
+        Runtime.Reset();
+        Runtime.Output = Console.WriteLine;
+        File.Delete(PlayerPrefs.FilePath);
+    }
+}
