@@ -49,14 +49,14 @@ public class Host
     public bool Idle { get { return Time.time >= waitUntil && releaseIn == 0; } }
 
     /// <summary>Points the client's servers at this machine's stand-ins (match 3001, web 3080), in PlayerPrefs.</summary>
-    public static void PointAtThisMachine(string address)
+    public static void PointAtThisMachine(string address, int matchPort = 3001, int webPort = 3080)
     {
         PlayerPrefs.SetString("GoldenHost", address);
-        PlayerPrefs.SetInt("GoldenPort", 3001);
-        PlayerPrefs.SetString("ApiDomain", address + ":3080");
-        PlayerPrefs.SetString("KansenURL", "http://" + address + ":3080");
-        PlayerPrefs.SetString("ImagesURL", "http://" + address + ":3080");
-        PlayerPrefs.SetString("SoundURL", "http://" + address + ":3080");
+        PlayerPrefs.SetInt("GoldenPort", matchPort);
+        PlayerPrefs.SetString("ApiDomain", address + ":" + webPort);
+        PlayerPrefs.SetString("KansenURL", "http://" + address + ":" + webPort);
+        PlayerPrefs.SetString("ImagesURL", "http://" + address + ":" + webPort);
+        PlayerPrefs.SetString("SoundURL", "http://" + address + ":" + webPort);
     }
 
     public void Start()

@@ -386,7 +386,13 @@ public class MyTcpip : MonoBehaviour
         try
         {
             // Accumulates since partial lines stay at the start of the buffer between reads.
-            bytesRead += stream.EndRead(ar);
+            int read = stream.EndRead(ar);
+            // Nothing read while the buffer has room means the server closed the connection.
+            if (read == 0 && bytesRead < buff.Length)
+            {
+                throw new IOException();
+            }
+            bytesRead += read;
             ValidByte();
             // Any data received clears the connect-failure flag.
             CommnicationDisturbance[0] = false;

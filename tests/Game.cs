@@ -13,14 +13,34 @@ public class Game : IDisposable
     public readonly Host Host = new Host();
     public readonly List<string> Lines = new List<string>();
 
-    public Game(bool local = false)
+    static Servers.MatchServer match;
+    static int webPort;
+
+    /// <summary>The stand-in servers, started once for all tests on free ports of this machine.</summary>
+    static void StartServers()
     {
+        if (match != null) return;
+        match = new Servers.MatchServer(0, "spring", 3, 300);
+        match.Start();
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        webPort = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        new Servers.WebServer(webPort).Start();
+    }
+
+    public static int MatchPort { get { return match.Port; } }
+    public static int WebPort { get { return webPort; } }
+
+    public Game(bool local = true)
+    {
+        StartServers();
         PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "shogi-tests-" + Guid.NewGuid() + ".json");
         PlayerPrefs.Reload();
         Runtime.Reset();
         WebMediator.Reset();
         Runtime.Output = line => Lines.Add(line);
-        if (local) Host.PointAtThisMachine("127.0.0.1");
+        Host.PointAtThisMachine("127.0.0.1", match.Port, webPort);
         Host.Start();
         Host.Run(0.5f);
     }

@@ -57,7 +57,7 @@ namespace UnityEngine
                 if (go.keep) foreach (var mb in go.Components.OfType<MonoBehaviour>().ToList()) Call(mb, "OnLevelWasLoaded", Application.loadedLevel);
         }
 
-        /// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, OnGUI, delayed work.</summary>
+        /// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, renderers' visibility messages, OnGUI, delayed work.</summary>
         public static void Frame(float deltaTime)
         {
             Time.deltaTime = deltaTime;
@@ -67,6 +67,8 @@ namespace UnityEngine
             foreach (var mb in Behaviours()) if (mb.started) Call(mb, "Update");
             foreach (var mb in Behaviours()) mb.RunScheduled();
             foreach (var mb in Behaviours()) if (mb.started) Call(mb, "LateUpdate");
+            foreach (var r in objects.Where(o => !o.destroyed && o.activeInHierarchy).SelectMany(o => o.Components.OfType<Renderer>()).ToList())
+                if (r.isVisible != r.wasVisible) { r.wasVisible = r.isVisible; r.gameObject.SendMessage(r.wasVisible ? "OnBecameVisible" : "OnBecameInvisible", SendMessageOptions.DontRequireReceiver); }
             GUI.BeginFrame();
             foreach (var mb in Behaviours()) if (mb.started) Call(mb, "OnGUI");
             Input.EndFrame();
