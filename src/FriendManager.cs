@@ -10,13 +10,13 @@ public class FriendManager : MonoBehaviour {
 			return _loginFriendNum;
 		}
 		set {
-			// The event fires before the field changes and only when the value differs; with no
+			// The event fires after the field changes and only when the value differs; with no
 			// subscribers the invocation throws.
 			if (_loginFriendNum != value) {
+				_loginFriendNum = value;
 				//フレンド数更新通知
 				_friendUpdateEvent();
 			}
-			_loginFriendNum = value;
 		}
 	}
 }

@@ -51,10 +51,12 @@ public class Game : IDisposable
     /// <summary>Runs frames until the condition holds, failing after the given seconds of game time.</summary>
     public void Until(Func<bool> condition, float seconds = 20)
     {
-        for (float t = 0; !condition(); t += 0.1f)
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!condition())
         {
-            Assert.True(t < seconds, "timed out; last lines: " + string.Join(" / ", Lines.Skip(Math.Max(0, Lines.Count - 8))));
-            Host.Run(0.1f);
+            Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out; last lines: " + string.Join(" / ", Lines.Skip(Math.Max(0, Lines.Count - 8))));
+            Host.Run(0.05f);
+            System.Threading.Thread.Sleep(5);
         }
     }
 
@@ -66,5 +68,20 @@ public class Game : IDisposable
         Runtime.Reset();
         Runtime.Output = Console.WriteLine;
         File.Delete(PlayerPrefs.FilePath);
+    }
+}
+
+/// <summary>A tester's line to the stand-in match server, sent on to the other clients (ADMIN).</summary>
+public static class Admin
+{
+    public static void Send(string line)
+    {
+        using (var tcp = new System.Net.Sockets.TcpClient("127.0.0.1", Game.MatchPort))
+        using (var writer = new StreamWriter(tcp.GetStream()))
+        {
+            writer.WriteLine("ADMIN " + line);
+            writer.Flush();
+            System.Threading.Thread.Sleep(100);
+        }
     }
 }

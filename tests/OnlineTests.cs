@@ -39,3 +39,83 @@ public class OnlineTests
         }
     }
 }
+
+public class OnlineGameTests
+{
+    static Game StartOnline(string name, string mode = null)
+    {
+        var game = new Game();
+        game.Until(() => NewsData.loginNum > 0);
+        game.Do("press Native OnDuel");
+        game.Do("web /login_success name=" + name + " token=t0k message=ok");
+        game.Do("answer 1");
+        game.Do("press Native OnDuel");
+        game.Until(() => Application.loadedLevelName == "Setting");
+        if (mode != null) game.Do("press Setting " + mode);
+        game.Do("press Setting LoadShogiMode");
+        game.Until(() => GlobalManager.GameSt == GlobalManager.State.STM && GameObject.Find("StartCutIn") == null, 30);
+        return game;
+    }
+
+    [Fact]
+    public void DroppedConnectionReconnectsAndTheGameGoesOn()
+    {
+        using (var game = StartOnline("dora"))
+        {
+            int ply = GlobalManager.GetPly().Value;
+            Admin.Send("DROP");
+            game.Run(0.5f);
+            GlobalManager.SendMove(GlobalManager.GetMoves().First());
+            game.Until(() => GlobalManager.GetPly() >= ply + 2 && GlobalManager.GameSt == GlobalManager.State.STM);
+        }
+    }
+
+    [Fact]
+    public void BulletTimeoutLosesWithItsVoice()
+    {
+        using (var game = StartOnline("tina", "SetBullet"))
+        {
+            Assert.Equal(180, Setting.GetGameLimitTime());
+            GlobalManager.Finish("TIMEOUT LOSE");
+            game.Until(() => game.Saw("もう一度闘いますか"));
+            Assert.True(game.Saw("[sound] TIMEUP_LOSE"));
+            game.Do("press Setting SetNormal");
+        }
+    }
+
+    [Fact]
+    public void KishinPlaysFiveMovesForOnePoint()
+    {
+        using (var game = StartOnline("kiki"))
+        {
+            Assert.Equal(3, Kishin.GodPoint());
+            int ply = GlobalManager.GetPly().Value;
+            game.Do("tap 0.9 0.9");
+            game.Run(0.3f);
+            Assert.NotNull(GameObject.Find("kishin_count_3"));
+            game.Do("tap 0.37 0.65");
+            Assert.True(game.Saw("棋神降臨を使用しますか"));
+            game.Do("answer 1");
+            Assert.True(Kishin.IsRunning());
+            game.Until(() => !Kishin.IsRunning() && GlobalManager.GameSt == GlobalManager.State.STM, 40);
+            Assert.Equal(ply + 10, GlobalManager.GetPly());
+            Assert.Equal(2, Kishin.GodPoint());
+            Assert.True(game.Saw("[sound] game_kishin"));
+        }
+    }
+
+    [Fact]
+    public void RefusedKishinCostsNoPoint()
+    {
+        using (var game = StartOnline("kara"))
+        {
+            Kishin.Run();
+            Assert.Equal(2, Kishin.GodPoint());
+            Admin.Send("GOD BUSY");
+            game.Until(() => game.Saw("棋神多忙"));
+            Assert.False(Kishin.IsRunning());
+            Assert.Equal(3, Kishin.GodPoint());
+            Assert.Equal("BUSY", Kishin.reason);
+        }
+    }
+}

@@ -132,7 +132,7 @@ namespace PonanzaQuartette
             {
                 moves.Add(new Move(from, to, piece, piece | Piece.PromoteBit, capture));
             }
-            if (true)
+            if (Rank(to) >= MinRank(kind))
             {
                 moves.Add(new Move(from, to, piece, piece, capture));
             }
