@@ -105,7 +105,7 @@ public class MyTcpip : MonoBehaviour
         string[] arg = msg.Split(' ');
         // Messages not in this list are remembered so they can be resent after a later login
         // succeeds.
-        if (arg[0] != "PING" && arg[0] != "AGREE" && arg[0] != "RECONNECT" && arg[0] != "NEWSEX" && arg[0] != "ASKGAME" && arg[0] != "CANCELASK" && arg[0] != "TORYO" && arg[0] != "TIMEOUT")
+        if (arg[0] != "PING" && arg[0] != "NEWS" && arg[0] != "AGREE" && arg[0] != "RECONNECT" && arg[0] != "NEWSEX" && arg[0] != "ASKGAME" && arg[0] != "CANCELASK" && arg[0] != "TORYO" && arg[0] != "TIMEOUT")
         {
             lastSendMessage = msg;
         }

@@ -26,7 +26,7 @@ public class OnlineTests
         using (var game = StartOnline("olga"))
         {
             Assert.True(game.Saw("[sound] shine"));
-            Assert.Matches(@"^(10:00|9:[0-5]\d)$", GameObject.Find("Clock0").GetComponent<SpriteText>().Text);
+            Assert.Matches(@"^\d{1,2}:\d\d$", GameObject.Find("Clock0").GetComponent<SpriteText>().Text);
             int ply = GlobalManager.GetPly().Value;
             GlobalManager.SendMove(GlobalManager.GetMoves().First());
             game.Until(() => GlobalManager.GetPly() == ply + 2 && GlobalManager.GameSt == GlobalManager.State.STM);

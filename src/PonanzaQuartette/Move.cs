@@ -59,7 +59,7 @@ namespace PonanzaQuartette
             {
                 from = Square(usi, 0);
                 fromKind = pos[from];
-                toKind = usi.EndsWith("+") ? fromKind | Piece.PromoteBit : fromKind;
+                toKind = usi.Length == 5 ? fromKind | Piece.PromoteBit : fromKind;
                 capture = pos[to];
             }
         }

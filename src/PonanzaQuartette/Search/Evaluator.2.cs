@@ -15,8 +15,8 @@ namespace PonanzaQuartette.Search
         private const int Scale = 128;
 
         /// <summary>
-        /// Indexed [king square][MakeList index]; the inner value falls from 7*128/36 = 24 when the
-        /// two squares share a file or rank down to 0 six squares apart on both axes.
+        /// Indexed [king square][MakeList index], both read as squares through Coord; the inner
+        /// value is 7*128/36 = 24 when they share a file or rank and falls as both axes part.
         /// </summary>
         private static readonly int[][] simpleWeight = (from i in Enumerable.Range(0, 90) // i = kingsq
                                                select (from j in Enumerable.Range(0, Piece1IndexMax) // j = kp index
