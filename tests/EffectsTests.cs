@@ -77,11 +77,11 @@ public class EffectsTests
     {
         using (var game = new Game())
         {
-            game.Do("tap 0.15625 0.8958"); // easy_lose, GUI (100, 100)
-            Assert.True(game.Saw("[sound] 04"));
+            game.Do("tap 0.15625 0.8958"); // easy_lose, GUI (100, 100): the downloaded voice, or the bundled one after a second
+            game.Until(() => game.Saw("[sound] lose_easy_") || game.Saw("[sound] 04"), 5);
             game.Do("tap 0.625 0.8958"); // hard_lose, GUI (400, 100)
-            Assert.True(game.Saw("[sound] 06"));
-            Assert.False(game.Saw("[sound] 05"));
+            game.Until(() => game.Saw("[sound] lose_hard_") || game.Saw("[sound] 06"), 5);
+            Assert.False(game.Saw("[sound] lose_normal_") || game.Saw("[sound] 05"));
         }
     }
 }

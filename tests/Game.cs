@@ -37,6 +37,8 @@ public class Game : IDisposable
         StartServers();
         PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "shogi-tests-" + Guid.NewGuid() + ".json");
         PlayerPrefs.Reload();
+        // A new run of the app: the practice records are read again from PlayerPrefs.
+        typeof(PracticeShogiData).GetField("games", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         Runtime.Reset();
         WebMediator.Reset();
         Runtime.Output = line => Lines.Add(line);

@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -39,6 +40,8 @@ namespace Servers
         readonly HttpListener http = new HttpListener();
         /// <summary>Order ids already granted (kept in memory for the server's life).</summary>
         readonly HashSet<string> granted = new HashSet<string>();
+        /// <summary>Every request handled, "METHOD /path?query" and a POST's form (tests read it).</summary>
+        public static readonly System.Collections.Concurrent.ConcurrentQueue<string> Requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
 
         public WebServer(int port)
         {
@@ -65,12 +68,15 @@ namespace Servers
             int status = 200;
             string type;
             byte[] body;
+            string posted = string.Empty;
             try
             {
                 if (req.HttpMethod == "POST")
                 {
                     type = "text/plain; charset=utf-8";
-                    string text = Post(path, ReadForm(req), out status);
+                    Dictionary<string, string> form = ReadForm(req);
+                    posted = " " + string.Join("&", form.Keys.Select(k => k + "=" + form[k]));
+                    string text = Post(path, form, out status);
                     body = Encoding.UTF8.GetBytes(text);
                 }
                 else if (path == "/voicelist.csv")
@@ -108,6 +114,7 @@ namespace Servers
                 type = "text/plain; charset=utf-8";
                 body = Encoding.UTF8.GetBytes(e.Message);
             }
+            Requests.Enqueue(req.HttpMethod + " " + req.Url.PathAndQuery + posted);
             try
             {
                 ctx.Response.StatusCode = status;
