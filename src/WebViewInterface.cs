@@ -121,7 +121,7 @@ public class WebViewInterface : WebViewInterfaceBase
 		}
 		// Only scheme, host and port are compared, case-insensitively; path and query are ignored,
 		// so any page on those servers passes.
-		return System.Uri.Compare(target, server, System.UriComponents.Host, System.UriFormat.Unescaped, System.StringComparison.OrdinalIgnoreCase) == 0;
+		return System.Uri.Compare(target, server, System.UriComponents.SchemeAndServer, System.UriFormat.Unescaped, System.StringComparison.OrdinalIgnoreCase) == 0;
 	}
 
 	private void ShowLoginWindow()

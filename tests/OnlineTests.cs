@@ -4,22 +4,6 @@ using Xunit;
 
 public class OnlineTests
 {
-    /// <summary>Logs in through the web view and starts an online game from the lobby.</summary>
-    static Game StartOnline(string name, string mode = null)
-    {
-        var game = new Game();
-        game.Until(() => game.Saw("LoginNumLabel") || NewsData.loginNum > 0);
-        game.Do("press Native OnDuel");
-        game.Do("web /login_success name=" + name + " token=t0k message=ok");
-        game.Do("answer 1");
-        game.Do("press Native OnDuel");
-        game.Until(() => Application.loadedLevelName == "Setting");
-        if (mode != null) game.Do("press Setting " + mode);
-        game.Do("press Setting LoadShogiMode");
-        game.Until(() => GlobalManager.GameSt == GlobalManager.State.STM && GameObject.Find("StartCutIn") == null, 30);
-        return game;
-    }
-
     [Fact]
     public void OnlineGameFromLobbyToResultAndBack()
     {
@@ -38,10 +22,8 @@ public class OnlineTests
             Assert.Equal("Opening", Application.loadedLevelName);
         }
     }
-}
 
-public class OnlineGameTests
-{
+    /// <summary>Logs in through the web view and starts an online game from the lobby.</summary>
     static Game StartOnline(string name, string mode = null)
     {
         var game = new Game();
