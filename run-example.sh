@@ -5,7 +5,7 @@ set -eu
 cd "$(dirname "$0")"
 dotnet build stubs/Servers -v q --nologo >/dev/null
 dotnet build example -v q --nologo >/dev/null
-dotnet stubs/Servers/bin/Debug/net10.0/Servers.dll >/tmp/shogi-servers.log 2>&1 &
+dotnet stubs/Servers/bin/Debug/net10.0/Servers.dll ${SERVERS_ARGS:-} >/tmp/shogi-servers.log 2>&1 &
 servers=$!
 trap 'kill $servers 2>/dev/null' EXIT
 sleep 1
