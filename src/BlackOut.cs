@@ -47,12 +47,6 @@ public class BlackOut : MonoBehaviour
 
     private void SetAlpha(float alpha)
     {
-        if (target == null)
-        {
-            return;
-        }
-        Color color = target.material.color;
-        color.a = alpha;
-        target.material.color = color;
+        FadeColor.SetAlpha(target, alpha);
     }
 }

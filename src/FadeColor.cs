@@ -86,6 +86,14 @@ public class FadeColor : MonoBehaviour
 
     private void SetAlpha(float alpha)
     {
+        SetAlpha(target, alpha);
+    }
+
+    /// <summary>
+    /// Sets the alpha of a renderer's material colour; a missing renderer is skipped.
+    /// </summary>
+    public static void SetAlpha(Renderer target, float alpha)
+    {
         if (target == null)
         {
             return;

@@ -9,7 +9,6 @@ using System;
 public class Global : MonoBehaviour
 {
 	public static string apiServer { get; private set; }
-	public static string imagesUrl { get; private set; }
 	public static string kansenUrl { get; private set; }
 	public static string sharedSecret { get; private set; }
 	public static GameInfo gameInfo { get; private set; }
@@ -59,7 +58,6 @@ public class Global : MonoBehaviour
 	public static void SetGlobals(string apiDomain, string images, string kansen, string secret)
 	{
 		apiServer = "http://" + apiDomain;
-		imagesUrl = images;
 		kansenUrl = kansen;
 		sharedSecret = secret;
 	}

@@ -103,7 +103,8 @@ public class GlobalManager : MonoBehaviour
 
 	/// <summary>
 	/// Turns a move round for the second player: each square becomes 10-file/10-rank and the sign
-	/// changes. Drops keep square 00. The same turn takes a move in and out.
+	/// changes. Drops keep square 00; anything after the squares (piece, tags) is kept. The same
+	/// turn takes a move in and out.
 	/// </summary>
 	public static string Turn(string move)
 	{
@@ -194,7 +195,7 @@ public class GlobalManager : MonoBehaviour
 		bool ours = false;
 		if (prev != "NULL" && prev != string.Empty)
 		{
-			prev = Turn(prev.Split(' ')[0]) + prev.Substring(prev.Split(' ')[0].Length);
+			prev = Turn(prev);
 			ours = prev[0] == '+';
 			if (ours)
 			{
@@ -209,7 +210,7 @@ public class GlobalManager : MonoBehaviour
 			position.Move(prev);
 		}
 		ply = int.Parse(root["ply"].InnerText);
-		moves = root["moves_list"].InnerText.Split('|').Where(m => m != string.Empty).Select(m => Turn(m.Split(' ')[0]) + m.Substring(m.Split(' ')[0].Length)).ToList();
+		moves = root["moves_list"].InnerText.Split('|').Where(m => m != string.Empty).Select(Turn).ToList();
 		GameSt = ours ? State.WAIT : State.STM;
 		if (GameSt == State.STM && moves.Count == 0)
 		{

@@ -36,15 +36,20 @@ public class Game : IDisposable
     {
         StartServers();
         PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "shogi-tests-" + Guid.NewGuid() + ".json");
-        PlayerPrefs.Reload();
-        // A new run of the app: the practice records are read again from PlayerPrefs.
-        typeof(PracticeShogiData).GetField("games", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        NewRun();
         Runtime.Reset();
         WebMediator.Reset();
         Runtime.Output = line => Lines.Add(line);
         Host.PointAtThisMachine("127.0.0.1", match.Port, webPort);
         Host.Start();
         Host.Run(0.5f);
+    }
+
+    /// <summary>A new run of the app on the same device: PlayerPrefs and the practice records are read again.</summary>
+    public static void NewRun()
+    {
+        PlayerPrefs.Reload();
+        typeof(PracticeShogiData).GetField("games", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
     }
 
     public void Run(float seconds) { Host.Run(seconds); }

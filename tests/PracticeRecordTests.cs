@@ -28,8 +28,7 @@ public class PracticeRecordTests
             Assert.Equal(1, PracticeShogiData.GetLose());
             Assert.True(PracticeShogiData.GetRating() > 654.05f);
 
-            typeof(PracticeShogiData).GetField("games", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-            PlayerPrefs.Reload();
+            Game.NewRun();
             Assert.Equal(2, PracticeShogiData.GetPlayerWin());
             Assert.Equal(1, PracticeShogiData.GetPlayerLose());
             Assert.Equal(1, PracticeShogiData.AccountNum());
