@@ -21,7 +21,7 @@ public static class Program
         var lines = new BlockingCollection<string>();
         new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
         var clock = Stopwatch.StartNew();
-        double next = 0;
+        double next = 0, last = 0;
         while (true)
         {
             if (host.Idle && lines.TryTake(out string line))
@@ -33,7 +33,9 @@ public static class Program
             next += FrameTime;
             double wait = next - clock.Elapsed.TotalSeconds;
             if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
-            host.Frame(FrameTime);
+            double now = clock.Elapsed.TotalSeconds;
+            host.Frame((float)(now - last));
+            last = now;
         }
         host.Quit();
         return 0;
@@ -46,7 +48,7 @@ public class Host
     float waitUntil;
     int releaseIn;
 
-    public bool Idle { get { return Time.time >= waitUntil && releaseIn == 0; } }
+    public bool Idle { get { return Time.time >= waitUntil && releaseIn == 0 && Runtime.SceneStarted; } }
 
     /// <summary>Points the client's servers at this machine's stand-ins (match 3001, web 3080), in PlayerPrefs.</summary>
     public static void PointAtThisMachine(string address, int matchPort = 3001, int webPort = 3080)

@@ -203,7 +203,9 @@ namespace UnityEngine
         {
             if (destroyed) return;
             foreach (Transform child in transform.Children.ToList()) child.gameObject.DestroyNow();
-            foreach (var c in Components.ToList()) if (!(c is Transform)) c.DestroyNow();
+            var parts = Components.Where(c => !(c is Transform)).ToList();
+            foreach (var c in parts) c.CallOnDestroy(); // each OnDestroy runs while all the components are still there
+            foreach (var c in parts) c.DestroyNow();
             base.DestroyNow();
             transform.destroyed = true;
             if (transform.parent != null) transform.parent.Children.Remove(transform);
@@ -278,14 +280,18 @@ namespace UnityEngine
         public Camera camera { get { return go.camera; } }
         public Collider collider { get { return go.collider; } }
         public bool CompareTag(string t) { return go.tag == t; }
+        bool destroyCalled;
+        internal void CallOnDestroy()
+        {
+            if (destroyed || destroyCalled || !(this is MonoBehaviour mb && mb.awoken)) return;
+            destroyCalled = true;
+            if (mb.enabled && go.activeInHierarchy) Runtime.Call(mb, "OnDisable");
+            Runtime.Call(mb, "OnDestroy");
+        }
         internal override void DestroyNow()
         {
             if (destroyed) return;
-            if (this is MonoBehaviour mb && mb.awoken)
-            {
-                if (mb.enabled && go.activeInHierarchy) Runtime.Call(mb, "OnDisable");
-                Runtime.Call(mb, "OnDestroy");
-            }
+            CallOnDestroy();
             base.DestroyNow();
             go.Components.Remove(this);
         }

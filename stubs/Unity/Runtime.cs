@@ -23,9 +23,13 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Action> endOfFrame = new List<Action>();
         static string pendingLevel;
+        static bool loading;
         internal static DateTime start = DateTime.UtcNow;
 
         public static void Print(string line) { lock (Output) Output(line); }
+
+        /// <summary>False from a level's request until the new scene has run its first frame: no input reaches a scene before it.</summary>
+        public static bool SceneStarted { get { return pendingLevel == null && !loading; } }
 
         public static IEnumerable<GameObject> Objects { get { return objects.Where(o => !o.destroyed).ToList(); } }
 
@@ -35,6 +39,7 @@ namespace UnityEngine
             foreach (var go in objects.ToList()) go.DestroyNow();
             objects.Clear();
             pendingLevel = null;
+            loading = false;
             Application.loadedLevelName = string.Empty;
             Input.Reset();
             Time.frameCount = 0;
@@ -47,6 +52,7 @@ namespace UnityEngine
         public static void LoadLevelNow(string name)
         {
             pendingLevel = null;
+            loading = true;
             foreach (var go in objects.ToList())
                 if (!go.keep && go.transform.parent == null) go.DestroyNow();
             string canonical = SceneBuilder(name) ?? name;
@@ -64,6 +70,7 @@ namespace UnityEngine
             Time.time += deltaTime;
             Time.frameCount++;
             foreach (var mb in Behaviours()) if (!mb.started) { mb.started = true; Call(mb, "Start"); }
+            loading = false;
             foreach (var mb in Behaviours()) if (mb.started) Call(mb, "Update");
             foreach (var mb in Behaviours()) mb.RunScheduled();
             foreach (var mb in Behaviours()) if (mb.started) Call(mb, "LateUpdate");

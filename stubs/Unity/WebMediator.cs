@@ -14,8 +14,8 @@ public class WebMediator : MonoBehaviour
     static readonly Queue<WebMediatorMessage> messages = new Queue<WebMediatorMessage>();
     static readonly Stack<string> history = new Stack<string>();
     static bool visible;
-    /// <summary>The device's product name (ANDROID_PRODUCT sets it).</summary>
-    public static string ProductName = System.Environment.GetEnvironmentVariable("ANDROID_PRODUCT") ?? "STANDIN01";
+    /// <summary>The device's product name: one that no bonus lists (only a test's own assignment changes it).</summary>
+    public static string ProductName = "STANDIN01";
     public static string Url { get { return history.Count > 0 ? history.Peek() : string.Empty; } }
 
     public static void Install() { }
