@@ -72,6 +72,7 @@ public class GlobalManager : MonoBehaviour
 	public static void SendMove(string move)
 	{
 		GameSt = State.WAIT;
+		ply++; // our move: ChessClock swaps the clocks as the ply rises
 		MyTcpip.Send(Turn(move.Split(' ')[0]) + ",T" + ChessClock.UseTime(0));
 	}
 

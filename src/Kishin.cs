@@ -51,6 +51,7 @@ public static class Kishin
 		}
 		running = true;
 		stop = false;
+		reason = string.Empty;
 		moved = 0;
 		spent++;
 		Voice.Play(Voice.List.System_kishin);

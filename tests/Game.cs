@@ -67,6 +67,13 @@ public class Game : IDisposable
         }
     }
 
+    /// <summary>The game-view point of a square, as PositionManager reads taps.</summary>
+    public static string Tap(int square)
+    {
+        float x = 0.02167f + (9 - square / 10 + 0.5f) * 0.96043f / 9, y = 0.1108f + (9 - square % 10 + 0.5f) * 0.6998f / 9;
+        return "tap " + x + " " + y;
+    }
+
     public bool Saw(string text) { return Lines.Any(l => l.Contains(text)); }
 
     public void Dispose()

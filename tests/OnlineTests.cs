@@ -11,9 +11,21 @@ public class OnlineTests
         {
             Assert.True(game.Saw("[sound] shine"));
             Assert.Matches(@"^\d{1,2}:\d\d$", GameObject.Find("Clock0").GetComponent<SpriteText>().Text);
-            int ply = GlobalManager.GetPly().Value;
-            GlobalManager.SendMove(GlobalManager.GetMoves().First());
-            game.Until(() => GlobalManager.GetPly() == ply + 2 && GlobalManager.GameSt == GlobalManager.State.STM);
+            var clocks = (System.Diagnostics.Stopwatch[])typeof(ChessClock).GetField("time", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            foreach (string move in new[] { "+7776FU", "+2726FU" })
+            {
+                int ply = GlobalManager.GetPly().Value;
+                Assert.Contains(move, GlobalManager.GetMoves());
+                game.Do(Game.Tap(int.Parse(move.Substring(1, 2))));
+                game.Do(Game.Tap(int.Parse(move.Substring(3, 2))));
+                // Each of our moves stops our clock and starts the opponent's while it thinks.
+                Assert.Equal(GlobalManager.State.WAIT, GlobalManager.GameSt);
+                Assert.False(clocks[0].IsRunning);
+                Assert.True(clocks[1].IsRunning);
+                game.Until(() => GlobalManager.GetPly() == ply + 2 && GlobalManager.GameSt == GlobalManager.State.STM);
+                game.Run(0.1f);
+                Assert.True(clocks[0].IsRunning);
+            }
             game.Do("key escape");
             game.Do("answer 1");
             game.Until(() => game.Saw("もう一度闘いますか"));
@@ -61,7 +73,6 @@ public class OnlineTests
             GlobalManager.Finish("TIMEOUT LOSE");
             game.Until(() => game.Saw("もう一度闘いますか"));
             Assert.True(game.Saw("[sound] TIMEUP_LOSE"));
-            game.Do("press Setting SetNormal");
         }
     }
 
@@ -98,6 +109,19 @@ public class OnlineTests
             Assert.False(Kishin.IsRunning());
             Assert.Equal(3, Kishin.GodPoint());
             Assert.Equal("BUSY", Kishin.reason);
+        }
+    }
+
+    [Fact]
+    public void AutoBattleGoesOnAfterARefusalWhilePointsLast()
+    {
+        using (var game = StartOnline("abby"))
+        {
+            Admin.Send("GOD BUSY");
+            game.Until(() => Kishin.reason == "BUSY");
+            game.Do("press AutoBattle SwitchMode");
+            game.Until(() => GlobalManager.GameSt == GlobalManager.State.END, 90);
+            Assert.Equal(0, Kishin.GodPoint());
         }
     }
 }

@@ -13,13 +13,6 @@ public class PracticeTests
         return game;
     }
 
-    /// <summary>The game-view point of a square, as PositionManager reads taps.</summary>
-    static string Tap(int square)
-    {
-        float x = 0.02167f + (9 - square / 10 + 0.5f) * 0.96043f / 9, y = 0.1108f + (9 - square % 10 + 0.5f) * 0.6998f / 9;
-        return "tap " + x + " " + y;
-    }
-
     [Fact]
     public void PracticeGameFromLobbyToResignation()
     {
@@ -30,10 +23,10 @@ public class PracticeTests
             int ply = GlobalManager.GetPly().Value;
             string move = GlobalManager.GetMoves().First(m => m.StartsWith("+7776") || m.StartsWith("+3334"));
             int from = int.Parse(move.Substring(1, 2)), to = int.Parse(move.Substring(3, 2));
-            game.Do(Tap(from));
+            game.Do(Game.Tap(from));
             Assert.False(GameObject.Find("black" + to).renderer.enabled);
             Assert.True(GameObject.Find("black" + (to - 1)).renderer.enabled);
-            game.Do(Tap(to));
+            game.Do(Game.Tap(to));
             Assert.NotNull(GameObject.Find("pieceFU_F" + to));
             game.Until(() => GlobalManager.GetPly() == ply + 2 && GlobalManager.GameSt == GlobalManager.State.STM);
             Assert.All(GlobalManager.GetMoves(), m => Assert.StartsWith("+", m));
