@@ -79,7 +79,7 @@ namespace Servers
                 {
                     line = line.TrimEnd('\r');
                     if (line.Length == 0) continue;
-                    if (line != "PING") Console.WriteLine("match #{0} < {1}", c.Id, line);
+                    Console.WriteLine("match #{0} < {1}", c.Id, line);
                     try { Handle(c, line); }
                     catch (Exception e) { Console.WriteLine("match #{0} error: {1}", c.Id, e); }
                 }
