@@ -43,7 +43,5 @@ namespace UnityEngine
     public class AndroidJavaClass : AndroidJavaObject
     {
         public AndroidJavaClass(string className) : base(className) { }
-        public void CallStatic(string method, params object[] args) { Call(method, args); }
-        public T CallStatic<T>(string method, params object[] args) { return Call<T>(method, args); }
     }
 }

@@ -5,22 +5,20 @@ using UnityEngine;
 
 public struct POINTER_INFO
 {
-    public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, TAP, MOVE, DRAG, RELEASE_OFF }
+    public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, TAP, MOVE, DRAG }
     public INPUT_EVENT evt;
-    public Vector3 devicePos;
 }
 
-public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED }
+public enum CONTROL_STATE { NORMAL, OVER, ACTIVE }
 
 [Flags]
-public enum ControlCopyFlags { None = 0, Transitions = 1, Appearance = 2, Sound = 4, Text = 8, Invocation = 16, State = 32, Settings = 64, DragDrop = 128, All = 255 }
+public enum ControlCopyFlags { Invocation = 16, State = 32, Settings = 64, All = 255 }
 
 public class SpriteRoot : MonoBehaviour
 {
     public virtual void Copy(SpriteRoot s) { }
     public virtual void Copy(SpriteRoot s, ControlCopyFlags flags) { }
     public bool IsHidden() { return !enabled || !gameObject.activeInHierarchy; }
-    public void Hide(bool tf) { enabled = !tf; }
 }
 
 public class UIButton : SpriteRoot
@@ -79,7 +77,7 @@ public class UIManager : MonoBehaviour
 
 public class SpriteText : MonoBehaviour
 {
-    public enum Anchor_Pos { Upper_Left, Upper_Center, Upper_Right, Middle_Left, Middle_Center, Middle_Right, Lower_Left, Lower_Center, Lower_Right }
+    public enum Anchor_Pos { Upper_Left }
     public string Text = string.Empty;
     public float characterSize = 1, CharacterSpacing = 1;
     public Color color = Color.white;

@@ -15,12 +15,10 @@ namespace UnityEngine
         internal bool wasVisible;
         public bool enabled { get { return enabledValue; } set { enabledValue = value; } }
         public Material material { get { return materialValue ?? (materialValue = new Material((Shader)null)); } set { materialValue = value; } }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
-        public Material[] materials { get { return new[] { material }; } set { material = value.FirstOrDefault(); } }
         public bool isVisible { get { return enabled && go.activeInHierarchy && Camera.InView(transform.position); } }
     }
     public class MeshRenderer : Renderer { }
-    public class MeshFilter : Component { public Mesh mesh { get; set; } public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
+    public class MeshFilter : Component { public Mesh mesh { get; set; } }
 
     public class Mesh : Object
     {
@@ -28,8 +26,6 @@ namespace UnityEngine
         public Vector2[] uv { get; set; }
         public int[] triangles { get; set; }
         public void Optimize() { }
-        public void RecalculateNormals() { }
-        public void RecalculateBounds() { }
     }
 
     public class Shader : Object
@@ -47,14 +43,12 @@ namespace UnityEngine
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public void SetColor(string property, Color value) { colors[property] = value; }
         public Color GetColor(string property) { return colors.TryGetValue(property, out Color c) ? c : Color.white; }
-        public bool HasProperty(string property) { return true; }
     }
 
     public class Texture : Object { public int width = 1, height = 1; }
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
     }
 
     /// <summary>A blank sound of a given length.</summary>
@@ -69,7 +63,7 @@ namespace UnityEngine
         float startedAt = -1, pausedAt = -1;
         public AudioClip clip;
         public float volume = 1, pitch = 1;
-        public bool loop, playOnAwake = true, mute;
+        public bool loop, playOnAwake = true;
         internal override void Wake() { if (playOnAwake && clip != null) Play(); }
         public void Play()
         {
@@ -77,8 +71,6 @@ namespace UnityEngine
             startedAt = Time.time;
             Runtime.Print("[sound] " + (clip != null ? clip.name : "(none)") + (loop ? " (loop)" : string.Empty));
         }
-        public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1); }
-        public void PlayOneShot(AudioClip c, float volumeScale) { Runtime.Print("[sound] " + (c != null ? c.name : "(none)")); }
         public void Stop() { startedAt = -1; pausedAt = -1; }
         public void Pause() { if (isPlaying) pausedAt = time; }
         public bool isPlaying
@@ -94,11 +86,9 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float far = 1000, near = 0.3f, orthographicSize = 5, fieldOfView = 60, aspect = 2f / 3f, depth;
-        public bool orthographic = true;
+        public float far = 1000, orthographicSize = 5, aspect = 2f / 3f;
         public Color backgroundColor = Color.black;
         public Rect rect = new Rect(0, 0, 1, 1);
-        public float farClipPlane { get { return far; } set { far = value; } }
         public static Camera main { get { return Runtime.Objects.Where(g => g.activeInHierarchy && g.tag == "MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null); } }
         public static Camera mainCamera { get { return main; } }
         public Ray ScreenPointToRay(Vector3 p) { return new Ray(transform.position, Vector3.down); }
@@ -114,14 +104,12 @@ namespace UnityEngine
     }
 
     public class Collider : Component { public bool enabled = true; }
-    public class BoxCollider : Collider { public Vector3 size = Vector3.one, center; }
+    public class BoxCollider : Collider { }
 
     public sealed class WWWForm
     {
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? string.Empty)); }
-        public void AddField(string fieldName, int value) { AddField(fieldName, value.ToString()); }
-        public byte[] data { get { return new FormUrlEncodedContent(fields).ReadAsByteArrayAsync().Result; } }
     }
 
     /// <summary>A real HTTP request, done in the background.</summary>
@@ -152,10 +140,8 @@ namespace UnityEngine
         public string error { get { return isDone ? errorValue : null; } }
         public byte[] bytes { get { return isDone && body != null ? body : new byte[0]; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
-        public float progress { get { return isDone ? 1 : 0; } }
         public Texture2D texture { get { var t = new Texture2D(1, 1) { name = url.Substring(url.LastIndexOf('/') + 1) }; return t; } }
         public AudioClip GetAudioClip(bool threeD) { return AudioClip.Create(url.Substring(url.LastIndexOf('/') + 1), 1f); }
-        public AudioClip audioClip { get { return GetAudioClip(false); } }
         public void Dispose() { }
         public static string EscapeURL(string s) { return s == null ? null : Uri.EscapeDataString(s).Replace("%20", "+"); }
     }

@@ -4,5 +4,4 @@ using UnityEngine;
 public class UILabel : MonoBehaviour
 {
     public string text = string.Empty;
-    public Color color = Color.white;
 }

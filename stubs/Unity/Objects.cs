@@ -8,14 +8,12 @@ using System.Reflection;
 namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum HideFlags { None, HideAndDontSave }
 
     public class Object
     {
         internal bool destroyed;
         float destroyAt = -1;
         public virtual string name { get; set; }
-        public HideFlags hideFlags { get; set; }
 
         public static bool operator ==(Object a, Object b)
         {
@@ -28,7 +26,6 @@ namespace UnityEngine
         public override bool Equals(object o) { return o is Object ob ? this == ob : o == null && this == null; }
         public override int GetHashCode() { return base.GetHashCode(); }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
-        public int GetInstanceID() { return base.GetHashCode(); }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t)
@@ -73,15 +70,13 @@ namespace UnityEngine
     public class GameObject : Object
     {
         internal readonly List<Component> Components = new List<Component>();
-        internal bool keep, delayed, asset, awake;
+        internal bool keep, delayed, asset;
         bool activeSelfValue = true;
         public string tag = "Untagged";
         public int layer;
         public Transform transform { get; private set; }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true) { foreach (var t in components) AddComponent(t); }
         GameObject(string name, bool register)
         {
             this.name = name;
@@ -141,9 +136,7 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return Components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public Component GetComponent(string type) { return Components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed); }
         public T[] GetComponents<T>() { return Components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
-        public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
@@ -170,18 +163,9 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-        public void BroadcastMessage(string methodName, object value = null)
-        {
-            SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver, value != null);
-            foreach (Transform c in transform) c.gameObject.BroadcastMessage(methodName, value);
-        }
 
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         public static GameObject Find(string name)
         {
@@ -189,8 +173,6 @@ namespace UnityEngine
             return Runtime.Objects.FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         }
         public static GameObject FindGameObjectWithTag(string tag) { return Runtime.Objects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Runtime.Objects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
 
         internal void CheckDelayedDestroy()
         {
@@ -264,22 +246,11 @@ namespace UnityEngine
         public string tag { get { return go.tag; } set { go.tag = value; } }
         internal virtual void Attach(GameObject g) { go = g; }
         internal virtual void Wake() { }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(string type) { return go.GetComponent(type); }
-        public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-        public void SendMessage(string methodName) { go.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName, object value = null) { go.BroadcastMessage(methodName, value); }
-        public Renderer renderer { get { return go.renderer; } }
         public AudioSource audio { get { return go.audio; } }
-        public Camera camera { get { return go.camera; } }
-        public Collider collider { get { return go.collider; } }
-        public bool CompareTag(string t) { return go.tag == t; }
         bool destroyCalled;
         internal void CallOnDestroy()
         {
@@ -320,7 +291,6 @@ namespace UnityEngine
                 position = world;
             }
         }
-        public void SetParent(Transform p) { parent = p; }
         public Transform root { get { return parentValue == null ? this : parentValue.root; } }
         public Vector3 position
         {
@@ -328,21 +298,8 @@ namespace UnityEngine
             set { localPosition = parentValue == null ? value : value - parentValue.position; }
         }
         public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
-        public Vector3 eulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return eulerAngles; } set { eulerAngles = value; } }
-        public Vector3 lossyScale { get { return localScale; } }
-        public int childCount { get { return Children.Count; } }
-        public Transform GetChild(int i) { return Children[i]; }
-        public Transform Find(string n) { return Children.FirstOrDefault(c => c.name == n); }
-        public Transform FindChild(string n) { return Find(n); }
         public void DetachChildren() { foreach (var c in Children.ToList()) c.parent = null; }
-        public void Translate(Vector3 v) { localPosition += v; }
-        public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
-        public void LookAt(Vector3 target) { }
         public IEnumerator GetEnumerator() { return Children.ToList().GetEnumerator(); }
-        public Vector3 forward { get { return Vector3.forward; } }
-        public Vector3 up { get { return Vector3.up; } }
-        public Vector3 right { get { return Vector3.right; } }
     }
 
     public class Behaviour : Component
@@ -359,7 +316,6 @@ namespace UnityEngine
                 if (this is MonoBehaviour mb && awoken && go.activeInHierarchy) Runtime.Call(mb, value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled { get { return enabled && go.activeInHierarchy; } }
     }
 
     public class Coroutine : YieldInstruction
@@ -386,11 +342,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) { invokes.Add((methodName, Time.time + time, -1)); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { invokes.Add((methodName, Time.time + time, repeatRate)); }
-        public void CancelInvoke() { invokes.Clear(); }
-        public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
-        public bool IsInvoking(string methodName) { return invokes.Any(i => i.method == methodName); }
 
-        public Coroutine StartCoroutine(IEnumerator routine) { return StartCoroutine(routine, null); }
         internal Coroutine StartCoroutine(IEnumerator routine, string name)
         {
             var co = new Coroutine { name = name };
@@ -407,8 +359,6 @@ namespace UnityEngine
             return StartCoroutine(routine, methodName);
         }
         public void StopCoroutine(string methodName) { foreach (var c in coroutines.Where(c => c.name == methodName)) c.done = true; coroutines.RemoveAll(c => c.name == methodName); }
-        public void StopCoroutine(Coroutine co) { if (co != null) { co.done = true; coroutines.Remove(co); } }
-        public void StopAllCoroutines() { foreach (var c in coroutines) c.done = true; coroutines.Clear(); }
 
         public static void print(object message) { Debug.Log(message); }
 
@@ -460,12 +410,9 @@ namespace UnityEngine
         internal float seconds, until = -1;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute { public Type type; public RequireComponent(Type type) { this.type = type; } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+    public sealed class RequireComponent : Attribute { public Type type; }
 }

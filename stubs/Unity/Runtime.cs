@@ -24,7 +24,6 @@ namespace UnityEngine
         internal static readonly List<Action> endOfFrame = new List<Action>();
         static string pendingLevel;
         static bool loading;
-        internal static DateTime start = DateTime.UtcNow;
 
         public static void Print(string line) { lock (Output) Output(line); }
 

@@ -12,12 +12,9 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static int frameCount { get; internal set; }
-        public static float timeScale = 1;
-        public static float realtimeSinceStartup { get { return (float)(DateTime.UtcNow - Runtime.start).TotalSeconds; } }
-        public static float timeSinceLevelLoad { get { return time; } }
     }
 
-    public enum KeyCode { None, Escape, Menu, Return, Space, Backspace }
+    public enum KeyCode { None, Escape, Menu }
 
     public static class Input
     {
@@ -37,8 +34,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return up[button]; }
         public static bool GetMouseButton(int button) { return held[button]; }
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-        public static int touchCount { get { return held[0] ? 1 : 0; } }
     }
 
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
@@ -51,9 +46,9 @@ namespace UnityEngine
         public static int sleepTimeout;
     }
 
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, OSXDashboardPlayer, WindowsWebPlayer, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
+    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, OSXDashboardPlayer, WindowsWebPlayer, IPhonePlayer = 8, Android = 11 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
+    public enum DeviceType { Unknown, Handheld }
 
     public static class Application
     {
@@ -61,11 +56,9 @@ namespace UnityEngine
         public static string loadedLevelName { get; internal set; } = string.Empty;
         public static int loadedLevel { get; internal set; } = -1;
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static string persistentDataPath { get { return Path.GetDirectoryName(PlayerPrefs.FilePath); } }
         public static void LoadLevel(string name) { Runtime.LoadLevel(name); }
         public static void LoadLevelAsync(string name) { Runtime.LoadLevel(name); }
         public static void OpenURL(string url) { Runtime.Print("[browser] " + url); }
-        public static void Quit() { Runtime.Print("[quit]"); }
     }
 
     public static class SystemInfo
@@ -86,7 +79,6 @@ namespace UnityEngine
         public static int supportedRenderTargetCount { get { return 1; } }
         public static string deviceName { get { return "stand-in"; } }
         public static string deviceModel { get { return "stand-in"; } }
-        public static string deviceUniqueIdentifier { get { return "standin0000"; } }
         public static bool supportsAccelerometer { get { return false; } }
         public static bool supportsGyroscope { get { return false; } }
         public static bool supportsLocationService { get { return false; } }
@@ -118,14 +110,10 @@ namespace UnityEngine
         /// <summary>Reads the file again (another path, or a new run).</summary>
         public static void Reload() { data = null; }
         public static int GetInt(string key, int def = 0) { return Data.TryGetValue(key, out object v) && (v is long || v is int) ? Convert.ToInt32(v) : def; }
-        public static float GetFloat(string key, float def = 0) { return Data.TryGetValue(key, out object v) && (v is double || v is long) ? Convert.ToSingle(v) : def; }
         public static string GetString(string key, string def = "") { return Data.TryGetValue(key, out object v) && v is string s ? s : def; }
         public static void SetInt(string key, int value) { Data[key] = (long)value; Save(); }
-        public static void SetFloat(string key, float value) { Data[key] = (double)value; Save(); }
         public static void SetString(string key, string value) { Data[key] = value; Save(); }
-        public static bool HasKey(string key) { return Data.ContainsKey(key); }
         public static void DeleteKey(string key) { Data.Remove(key); Save(); }
-        public static void DeleteAll() { Data.Clear(); Save(); }
         public static void Save()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
@@ -136,7 +124,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; internal set; }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
     }
 
     public static class Resources
@@ -144,7 +131,6 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
         public static Object Load(string path) { return Load(path, null); }
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type type)
         {
             string key = path + "|" + type;
@@ -164,12 +150,10 @@ namespace UnityEngine
             return o;
         }
         public static void UnloadUnusedAssets() { }
-        public static void UnloadAsset(Object o) { }
     }
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return false; } }
         public static void Log(object message) { Runtime.Print("[log] " + message); }
         public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Runtime.Print("[warning] " + message); }
@@ -206,8 +190,6 @@ namespace UnityEngine
             var p = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
             return new Rect(r.x + Origin.x, r.y + Origin.y, r.width, r.height).Contains(p);
         }
-        public static void Label(Rect r, string text) { labels.Add(text); }
-        public static Color color = Color.white;
     }
 
     public static class GUILayout
@@ -216,9 +198,6 @@ namespace UnityEngine
         public static void EndArea() { GUI.PopArea(); }
         public static void BeginVertical() { }
         public static void EndVertical() { }
-        public static void BeginHorizontal() { }
-        public static void EndHorizontal() { }
         public static void Label(string text) { GUI.labels.Add(text); }
-        public static bool Button(string text) { GUI.labels.Add("[" + text + "]"); return false; }
     }
 }

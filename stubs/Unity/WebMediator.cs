@@ -18,7 +18,6 @@ public class WebMediator : MonoBehaviour
     public static string ProductName = "STANDIN01";
     public static string Url { get { return history.Count > 0 ? history.Peek() : string.Empty; } }
 
-    public static void Install() { }
     public static void LoadUrl(string url)
     {
         history.Push(url);
