@@ -73,7 +73,6 @@ namespace UnityEngine
         internal bool keep, delayed, asset;
         bool activeSelfValue = true;
         public string tag = "Untagged";
-        public int layer;
         public Transform transform { get; private set; }
 
         public GameObject(string name) : this(name, true) { }
@@ -206,7 +205,7 @@ namespace UnityEngine
         GameObject CloneTree(Transform parent, Dictionary<object, object> map)
         {
             var copy = new GameObject(parent == null ? name + "(Clone)" : name, false);
-            copy.tag = tag; copy.layer = layer; copy.activeSelfValue = activeSelfValue;
+            copy.tag = tag; copy.activeSelfValue = activeSelfValue;
             Runtime.objects.Add(copy);
             map[this] = copy;
             map[transform] = copy.transform;

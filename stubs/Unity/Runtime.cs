@@ -41,7 +41,6 @@ namespace UnityEngine
             loading = false;
             Application.loadedLevelName = string.Empty;
             Input.Reset();
-            Time.frameCount = 0;
             Time.deltaTime = 0;
         }
 
@@ -67,7 +66,6 @@ namespace UnityEngine
         {
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
-            Time.frameCount++;
             foreach (var mb in Behaviours()) if (!mb.started) { mb.started = true; Call(mb, "Start"); }
             loading = false;
             foreach (var mb in Behaviours()) if (mb.started) Call(mb, "Update");

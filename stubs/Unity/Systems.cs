@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static int frameCount { get; internal set; }
     }
 
     public enum KeyCode { None, Escape, Menu }
@@ -19,15 +18,15 @@ namespace UnityEngine
     public static class Input
     {
         static readonly bool[] held = new bool[3], down = new bool[3], up = new bool[3];
-        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
         public static Vector3 mousePosition { get; set; }
 
         /// <summary>The host presses the pointer at a screen point (pixels, origin bottom left).</summary>
         public static void Press(Vector3 position, int button = 0) { mousePosition = position; held[button] = true; down[button] = true; }
         public static void Release(int button = 0) { held[button] = false; up[button] = true; }
-        public static void PressKey(KeyCode key) { keys.Add(key); keysDown.Add(key); }
+        public static void PressKey(KeyCode key) { keys.Add(key); }
         public static void ReleaseKey(KeyCode key) { keys.Remove(key); }
-        internal static void EndFrame() { Array.Clear(down, 0, 3); Array.Clear(up, 0, 3); keysDown.Clear(); }
+        internal static void EndFrame() { Array.Clear(down, 0, 3); Array.Clear(up, 0, 3); }
         internal static void Reset() { Array.Clear(held, 0, 3); EndFrame(); keys.Clear(); }
 
         public static bool GetMouseButtonDown(int button) { return down[button]; }
