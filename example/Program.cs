@@ -97,7 +97,7 @@ public class Host
                 case "quit": return false;
                 case "wait": waitUntil = Time.time + float.Parse(w[1]); break;
                 case "tap": Tap(float.Parse(w[1]), float.Parse(w[2])); break;
-                case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); releaseIn = 2; break;
+                case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); releaseIn = 4; break;
                 case "press": Press(w[1], w.Length > 2 ? w[2] : null, w.Length > 3 ? string.Join(" ", w.Skip(3)) : null); break;
                 case "web": WebMediator.Post(w[1], w.Skip(2).Select(a => a.Split(new[] { '=' }, 2)).ToDictionary(a => a[0], a => a.Length > 1 ? Uri.UnescapeDataString(a[1].Replace('+', ' ')) : string.Empty)); break;
                 case "answer": Answer(w[1]); break;

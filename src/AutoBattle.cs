@@ -15,8 +15,10 @@ public class AutoBattle : MonoBehaviour {
 	
 	void OnLevelWasLoaded() {
 		if(SceneManager.IsScene(SceneManager.SceneID.Opening)) {
-            // Going back to Opening stops the loop, but isActive keeps its value.
+            // Going back to Opening stops the loop and turns auto play off.
             StopCoroutine("AutoInput");
+            isActive = false;
+            SetStateName();
         }
     }
 

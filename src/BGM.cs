@@ -154,8 +154,11 @@ public class BGM : Sound
 
 	static public void FadeIn(float time)
 	{
-		// Uses playingBGMNo, which is Max after Stop or FadeOut, so that index is past the end of
-		// data.
+		// After Stop or FadeOut playingBGMNo is Max and there is no track to fade in.
+		if(playingBGMNo == List.Max)
+		{
+			return;
+		}
 		FadeIn(time, data[(int)playingBGMNo].volume);
 	}
 

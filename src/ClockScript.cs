@@ -36,6 +36,7 @@ public class AvaterView : MonoBehaviour
                 {
                     return;
                 }
+                GameObject.Destroy(meshRenderer.material.mainTexture);
                 meshRenderer.material.mainTexture = texture;
                 meshRenderer.enabled = true;
             },

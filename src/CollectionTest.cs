@@ -10,8 +10,8 @@ public class CollectionTest: MonoBehaviour {
 	}
 	void OnGUI () {
 		if (GUI.Button (new Rect (0, 0, 200, 200), "collection")) {
-			// Each press logs and plays the next entry. num is never reset.
-			string str = SoundDebug.eventlist [num];
+			// Each press logs and plays the next entry, starting again after the last.
+			string str = SoundDebug.eventlist [num % SoundDebug.eventlist.Length];
 			print (str);
 			MyWWW.MoveEffect (str);
 			num++;

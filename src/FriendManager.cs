@@ -10,12 +10,13 @@ public class FriendManager : MonoBehaviour {
 			return _loginFriendNum;
 		}
 		set {
-			// The event fires after the field changes and only when the value differs; with no
-			// subscribers the invocation throws.
+			// The event fires after the field changes and only when the value differs.
 			if (_loginFriendNum != value) {
 				_loginFriendNum = value;
 				//フレンド数更新通知
-				_friendUpdateEvent();
+				if (_friendUpdateEvent != null) {
+					_friendUpdateEvent();
+				}
 			}
 		}
 	}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Xml;
+using System.Globalization;
 
 public class GameInfo
 {				
@@ -175,7 +176,7 @@ public class GameInfo
 			}catch{
 				// Some servers send dan as a decimal; the cast truncates toward zero, so "3.7"
 				// becomes 3 and "-1.5" becomes -1.
-				dan = (int)(float.Parse(doc["player"][ gameMode + "dan"].InnerText));
+				dan = (int)(float.Parse(doc["player"][ gameMode + "dan"].InnerText, CultureInfo.InvariantCulture));
 			}
 			win = int.Parse(doc["player"][ gameMode + "win"].InnerText);
 			loss = int.Parse(doc["player"][ gameMode + "loss"].InnerText);

@@ -5,6 +5,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 
 /// <summary>
 /// All connection state is static so one socket survives scene loads; reads arrive on a socket
@@ -38,7 +39,7 @@ public class MyTcpip : MonoBehaviour
     /// <summary>
     /// True while no live connection exists; only DoRead's failure path and Connect set it back.
     /// </summary>
-    private static bool closeTCPIP = true;
+    private static volatile bool closeTCPIP = true;
     private static bool gameMode = false;
     private static Queue<string> messages = new Queue<string>();
     private static byte[] delimiter = System.Text.Encoding.UTF8.GetBytes("\n");
@@ -149,8 +150,8 @@ public class MyTcpip : MonoBehaviour
         }
         catch (Exception)
         {
-            // The next Send will reconnect instead of writing.
-            closeTCPIP = true;
+            // Drops the broken connection, so the next Send will reconnect instead of writing.
+            CloseConnect();
         }
     }
 
@@ -225,7 +226,7 @@ public class MyTcpip : MonoBehaviour
                             if (arg.Length == 3 && arg[1] == "GAME")
                             {
                                 // A PONG GAME value of 25 or more marks the link as disturbed.
-                                if (double.Parse(arg[2]) >= 25.0)
+                                if (double.Parse(arg[2], CultureInfo.InvariantCulture) >= 25.0)
                                 {
                                     CommnicationDisturbance[1] = true;
                                 }
@@ -348,7 +349,7 @@ public class MyTcpip : MonoBehaviour
                                     switch (m.Groups[2].Value)
                                     {
                                         case "INFO":
-                                            TotalGameNum.SetTotalGame(int.Parse(json["total_games"].ToString()), float.Parse(json["total_games_d"].ToString()));
+                                            TotalGameNum.SetTotalGame(int.Parse(json["total_games"].ToString()), float.Parse(json["total_games_d"].ToString(), CultureInfo.InvariantCulture));
                                             break;
                                     }
                                 }
@@ -443,6 +444,8 @@ public class MyTcpip : MonoBehaviour
             client.Connect(ip, port);
             stream = client.GetStream();
             writer = new StreamWriter(stream);
+            // A partial line of the old connection is dropped, as the new data starts at 0.
+            bytesRead = 0;
             // The read loop is started before Connected is checked; a failure in between leaves
             // closeTCPIP true.
             stream.BeginRead(buff, 0, buff.Length, new AsyncCallback(DoRead), null);
@@ -455,6 +458,7 @@ public class MyTcpip : MonoBehaviour
         catch (Exception)
         {
             closeTCPIP = true;
+            if (client != null) client.Close();
         }
     }
 

@@ -51,7 +51,7 @@ public class MyWWW : MonoBehaviour
 			name = new string[ num ];
 			for( int i = 0; i < num; ++i )
 			{
-				name[ i ] = list[ 3 + i ];
+				name[ i ] = list[ 3 + i ].Trim();
 			}
 		}
 		public string GetName()
@@ -188,7 +188,7 @@ public class MyWWW : MonoBehaviour
 	public static void MoveEffect( string move )
 	{
 		// Only the first tag not yet shown starts a download; later tags in the same move wait for
-		// another call. A new request replaces any pending one without disposing it.
+		// another call. A new request disposes and replaces any pending one.
 		string[] moveList = move.Split(new char[]{' '});
 		foreach( var one in moveList )
 		{
@@ -199,6 +199,7 @@ public class MyWWW : MonoBehaviour
 					lastCastleTime = Time.time;
 					done.Add( one );
 					string str = one.Replace( "kakoi_", string.Empty );
+					if (www != null) { www.Dispose(); wwwKakoiVoice.Dispose(); }
 					www = new WWW( kakoiUrl + str + imageSuffix );
 					wwwKakoiVoice = new WWW( soundKakoiUrl + str + soundExtension );
 					break;
@@ -211,6 +212,7 @@ public class MyWWW : MonoBehaviour
 					done.Add( one );
 					string str = one.Replace( "tesuji_", string.Empty );
 					lastCastleTime = Time.time;
+					if (www != null) { www.Dispose(); wwwKakoiVoice.Dispose(); }
 					www = new WWW( tesujiUrl + str + imageSuffix );
 					wwwKakoiVoice = new WWW( soundTesujiUrl + str + soundExtension );
 					break;
@@ -223,6 +225,7 @@ public class MyWWW : MonoBehaviour
 					done.Add( one );
 					string str = one.Replace( "senpou_", string.Empty );
 					lastCastleTime = Time.time;
+					if (www != null) { www.Dispose(); wwwKakoiVoice.Dispose(); }
 					www = new WWW( senpouUrl + str + imageSuffix );
 					wwwKakoiVoice = new WWW( soundSenpouUrl + str + soundExtension );
 					break;
@@ -235,6 +238,7 @@ public class MyWWW : MonoBehaviour
 					done.Add( one );
 					string str = one.Replace( "special_", string.Empty );
 					lastCastleTime = Time.time;
+					if (www != null) { www.Dispose(); wwwKakoiVoice.Dispose(); }
 					www = new WWW( specialUrl + str + imageSuffix );
 					wwwKakoiVoice = new WWW( soundSpecialUrl + str + soundExtension );
 					break;
@@ -260,6 +264,7 @@ public class MyWWW : MonoBehaviour
 				PlaySoundNow();
 			soundID = id;
 			lastSoundTime = Time.time;
+			if (wwwSound != null) wwwSound.Dispose();
 			// An id outside the list, or a blank entry, throws and falls into the fallback below.
 			wwwSound = new WWW(soundBaseUrl + voiceList[ id ].folder + voiceList[ id ].GetName() + soundExtension );
 		}

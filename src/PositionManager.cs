@@ -196,7 +196,7 @@ public class PositionManager : MonoBehaviour {
 					return;
 				}
 			} 
-			else if (inputState == InputState.FromSt && Input.GetKey(KeyCode.Escape))
+			else if (inputState == InputState.FromSt && Input.GetKeyDown(KeyCode.Escape))
 			{
 				inputState = InputState.ToryoSt;
 				Native.ShowResignAlertDialog ();

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Practice records for every local account, kept as one string in PlayerPrefs under saveKey.
@@ -153,7 +154,7 @@ public static class PracticeShogiData
                 string[] strs = data.Split(',');
 
                 name = strs[0];
-                rating = float.Parse(strs[1]);
+                rating = float.Parse(strs[1], CultureInfo.InvariantCulture);
                 win = int.Parse(strs[2]);
                 winStreak = int.Parse(strs[3]);
                 maxWinStreak = int.Parse(strs[4]);
@@ -173,7 +174,7 @@ public static class PracticeShogiData
 
             public override string ToString()
             {
-                return name + "," + rating + "," + win + "," + winStreak + "," + maxWinStreak + "," + loss + "," + dan + "," + isBot;
+                return name + "," + rating.ToString(CultureInfo.InvariantCulture) + "," + win + "," + winStreak + "," + maxWinStreak + "," + loss + "," + dan + "," + isBot;
             }
 
             public void Won()
@@ -329,7 +330,7 @@ public static class PracticeShogiData
                 }
                 else if (dan >= 0)
                 {
-                    return "初段";
+                    return Utility.StringFromDan((int)dan);
                 }
                 return "--";
             }

@@ -81,9 +81,7 @@ public class SE : Sound
 	static public void Play(List no, float volume)
 	{
 		Sound.SoundData data = SEData[(int)no];
-		// Writes to the shared table entry, so this volume stays for later Play(no) calls too.
-		data.volume = volume;
-		Play(data);
+		Play(new Sound.SoundData(data.fileName, data.loop, volume));
 	}
 
 	static public float GetLength(List no)
@@ -118,9 +116,8 @@ public class SE : Sound
 		aSource.volume = volume;
 		aSource.pitch = pitch;
 		aSource.Play ();
-		// The object is destroyed after the clip length. This assumes a pitch of 1; a lower pitch
-		// cuts the sound short.
-		Destroy(obj, clip.length);
+		// The object is destroyed once the clip has played at this pitch.
+		Destroy(obj, clip.length / pitch);
 		return aSource;
 	}
 }

@@ -205,24 +205,23 @@ public class SoundDebug : MonoBehaviour
 				rnd = Random.Range(0, eventlist.Length);
 				break;
 			case Mode.Kakoi:
-				// These fixed ranges match the section sizes in eventlist: 32 kakoi, 22 tesuji, 79
-				// senpou, then special from 133 to the end.
+				// These fixed ranges match the section sizes in eventlist: 32 kakoi, 22 tesuji, 78
+				// senpou, then special from 132 to the end.
 				rnd = Random.Range(0, 32);
 				break;
 			case Mode.Tesuji:
 				rnd = Random.Range(32, 54);
 				break;
 			case Mode.Senpou:
-				rnd = Random.Range(54, 133);
+				rnd = Random.Range(54, 132);
 				break;
 			case Mode.Special:
-				rnd = Random.Range(133, eventlist.Length);
+				rnd = Random.Range(132, eventlist.Length);
 				break;
 			case Mode.AddOne:
 			default:
-				// Counts up through the list with no wrap, so it throws once number reaches
-				// eventlist.Length.
-				rnd = number++;
+				// Counts up through the list and starts again after its end.
+				rnd = number++ % eventlist.Length;
 				break;
 			}
 

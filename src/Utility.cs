@@ -80,7 +80,7 @@ public static class Utility  {
         if ( Input.GetMouseButton(0) ) {
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             if( Physics.Raycast(ray, out hit)){
-                Debug.DrawRay(ray.origin , hit.transform.position, Color.green);
+                Debug.DrawRay(ray.origin , hit.transform.position - ray.origin, Color.green);
                 return true;
             }
         }

@@ -1,3 +1,6 @@
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -35,6 +38,43 @@ public class LobbyTests
                 Assert.Contains("[scene] Opening", game.Lines);
                 game.Run(1);
                 Assert.Single(game.Lines, l => l.Contains(dialog));
+            }
+        }
+    }
+
+    [Fact]
+    public void AReconnectLeavesThePartialLineOfTheOldConnectionBehind()
+    {
+        using (var game = new Game())
+        {
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            try
+            {
+                PlayerPrefs.SetInt("GoldenPort", ((IPEndPoint)server.LocalEndpoint).Port);
+                MyTcpip.SwitchConnection();
+                using (var first = server.AcceptTcpClient())
+                {
+                    new StreamReader(first.GetStream()).ReadLine();
+                    first.GetStream().Write(System.Text.Encoding.UTF8.GetBytes("FRIENDS cut"));
+                }
+                System.Threading.Thread.Sleep(300);
+                MyTcpip.Send("PING");
+                using (var second = server.AcceptTcpClient())
+                {
+                    var writer = new StreamWriter(second.GetStream()) { AutoFlush = true };
+                    FriendManager.loginFriendNum = 0;
+                    writer.Write("FRIENDS amy\n");
+                    game.Until(() => FriendManager.loginFriendNum == 1);
+                    writer.Write("FRIENDS amy,ben,cy,dan\n");
+                    game.Until(() => FriendManager.loginFriendNum == 4, 5);
+                }
+            }
+            finally
+            {
+                server.Stop();
+                PlayerPrefs.SetInt("GoldenPort", Game.MatchPort);
+                MyTcpip.SwitchConnection();
             }
         }
     }

@@ -26,6 +26,12 @@ public class OnlineTests
                 game.Run(0.1f);
                 Assert.True(clocks[0].IsRunning);
             }
+            // Escape held down closes the menu and no more: the resign dialog waits for a new press.
+            game.Do("tap 0.9 0.9");
+            game.Run(0.3f);
+            game.Do("key escape");
+            Assert.Null(GameObject.Find("SelectMenu(Clone)"));
+            Assert.False(game.Saw("投了しますか"));
             game.Do("key escape");
             game.Do("answer 1");
             game.Until(() => game.Saw("もう一度闘いますか"));
@@ -56,6 +62,11 @@ public class OnlineTests
     {
         using (var game = StartOnline("dora"))
         {
+            // A friend count arriving where no label shows it is kept all the same.
+            Admin.Send("FRIENDS a,b,c,d,e");
+            game.Until(() => FriendManager.loginFriendNum == 5);
+            game.Run(0.2f);
+            Assert.False(game.Saw("[exception]"));
             int ply = GlobalManager.GetPly().Value;
             Admin.Send("DROP");
             game.Run(0.5f);

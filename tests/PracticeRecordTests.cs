@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -33,6 +34,36 @@ public class PracticeRecordTests
             Assert.Equal(1, PracticeShogiData.GetPlayerLose());
             Assert.Equal(1, PracticeShogiData.AccountNum());
             PracticeSetting.PracticeMode = false;
+        }
+    }
+
+    [Fact]
+    public void RecordsNameTheDanAndKeepTheirPointUnderACommaCulture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        using (var game = new Game())
+        {
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                PracticeSetting.PracticeMode = true;
+                PlayerPrefs.SetString("LocalShogiDatas_v125", "guest:guest,1700.5,3,3,3,0,-30,False");
+                Game.NewRun();
+                Assert.Equal(1700.5f, PracticeShogiData.GetPlayerRating());
+                Assert.Equal("三段", PracticeShogiData.GetPlayerDanName());
+
+                PlayerPrefs.SetInt("EvaluatorLevel", (int)PonanzaQuartette.Search.EvaluatorLevel.Hard);
+                PracticeShogiData.SetWin();
+                float rating = PracticeShogiData.GetPlayerRating();
+                Game.NewRun();
+                Assert.Equal(rating, PracticeShogiData.GetPlayerRating());
+                Assert.Equal(4, PracticeShogiData.GetPlayerWin());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                PracticeSetting.PracticeMode = false;
+            }
         }
     }
 }

@@ -15,6 +15,8 @@ namespace UnityEngine
         internal bool wasVisible;
         public bool enabled { get { return enabledValue; } set { enabledValue = value; } }
         public Material material { get { return materialValue ?? (materialValue = new Material((Shader)null)); } set { materialValue = value; } }
+        /// <summary>The stand-in keeps no per-renderer copies: the shared material is the material.</summary>
+        public Material sharedMaterial { get { return material; } }
         public bool isVisible { get { return enabled && go.activeInHierarchy && Camera.InView(transform.position); } }
     }
     public class MeshRenderer : Renderer { }

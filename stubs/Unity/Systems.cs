@@ -18,21 +18,22 @@ namespace UnityEngine
     public static class Input
     {
         static readonly bool[] held = new bool[3], down = new bool[3], up = new bool[3];
-        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
         public static Vector3 mousePosition { get; set; }
 
         /// <summary>The host presses the pointer at a screen point (pixels, origin bottom left).</summary>
         public static void Press(Vector3 position, int button = 0) { mousePosition = position; held[button] = true; down[button] = true; }
         public static void Release(int button = 0) { held[button] = false; up[button] = true; }
-        public static void PressKey(KeyCode key) { keys.Add(key); }
+        public static void PressKey(KeyCode key) { keys.Add(key); keysDown.Add(key); }
         public static void ReleaseKey(KeyCode key) { keys.Remove(key); }
-        internal static void EndFrame() { Array.Clear(down, 0, 3); Array.Clear(up, 0, 3); }
+        internal static void EndFrame() { Array.Clear(down, 0, 3); Array.Clear(up, 0, 3); keysDown.Clear(); }
         internal static void Reset() { Array.Clear(held, 0, 3); EndFrame(); keys.Clear(); }
 
         public static bool GetMouseButtonDown(int button) { return down[button]; }
         public static bool GetMouseButtonUp(int button) { return up[button]; }
         public static bool GetMouseButton(int button) { return held[button]; }
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
     }
 
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }

@@ -36,7 +36,7 @@ namespace PonanzaQuartette.Search
         /// </summary>
         private static readonly int[] bBoardIndex = new int[] {
            -1,   0,  45,  90, 135, 180, 225, 270, 315,
-            0,
+          360,
           405, 450, 495,
           540, 585, 585, 585, 585, 630, 675, 720
         };
@@ -232,8 +232,8 @@ namespace PonanzaQuartette.Search
                 }
                 for (var i = 1; i <= pos.Stand(Color.White, p); i++)
                 {
-                    Blist[bi++] = bStandIndex[p + 8] + i;
-                    Wlist[wi++] = wStandIndex[p + 8] + i;
+                    Blist[bi++] = bStandIndex[p + 10] + i;
+                    Wlist[wi++] = wStandIndex[p + 10] + i;
                 }
             }
         }

@@ -44,11 +44,11 @@ namespace PonanzaQuartette.Search
             int total = 0;
             Random random = new Random();
             // Running selection over the list: each move replaces the current pick when a draw
-            // below the running total lands at or under its own weight.
+            // below the running total lands under its own weight.
             foreach (Pair<Move, int> pair in moves)
             {
                 total += pair.Snd;
-                chosen = (random.Next(total) <= pair.Snd) ? pair.Fst : chosen;
+                chosen = (random.Next(total) < pair.Snd) ? pair.Fst : chosen;
             }
             return chosen;
         }
