@@ -14,24 +14,24 @@ namespace PonanzaQuartette.Search
         {
             // Moves arrive as one '|'-separated string; an empty string means the starting
             // position.
-            List<string> csastr = (csa.Length == 0) ? (new List<string>()) : csa.Trim('|').Split('|').ToList();
-            Engine.SfenStream stream = new Engine.SfenStream();
-            csastr.ForEach(m => stream.Do(m));
+            List<string> csaMoves = (csa.Length == 0) ? (new List<string>()) : csa.Trim('|').Split('|').ToList();
+            SfenStream stream = new SfenStream();
+            csaMoves.ForEach(m => stream.Do(m));
             Board position = stream.Position;
             // Once a king stands on the square checked by IsTryState, no legal moves are listed.
             if (IsTryState(position))
             {
                 return new List<string>();
             }
-            List<Move> moves = new MoveGenerator(position).AllLegalMoves().ToList<Move>();
-            return (from m in moves select stream.CsaString(m.ToUsiString())).ToList<string>();
+            List<Move> moves = new MoveGenerator(position).AllLegalMoves();
+            return (from m in moves select stream.CsaString(m.ToUsiString())).ToList();
         }
 
         public string Search(string csa)
         {
-            List<string> csastr = (csa.Length == 0) ? (new List<string>()) : csa.Trim('|').Split('|').ToList();
-            Engine.SfenStream stream = new Engine.SfenStream();
-            csastr.ForEach(m => stream.Do(m));
+            List<string> csaMoves = (csa.Length == 0) ? (new List<string>()) : csa.Trim('|').Split('|').ToList();
+            SfenStream stream = new SfenStream();
+            csaMoves.ForEach(m => stream.Do(m));
             Board pos = stream.Position;
             // A book move is played before any other check, including the finished-position test.
             Move move = NewBook.GetMove(pos);
@@ -46,7 +46,7 @@ namespace PonanzaQuartette.Search
             Searcher searcher = new Searcher();
             List<Move> bestPv = new List<Move>();
             // Full-width window of plus or minus 30000 around the root.
-            int score = searcher.Full(pos, -30000, 0x7530, 1, 0, 0, bestPv, false);
+            int score = searcher.Full(pos, -Value.INF, Value.INF, 1, 0, 0, bestPv, false);
             // Resigns only late in the game (Stage 200 or more) with a score of -3000 or worse;
             // earlier losing scores still play the best line.
             if ((pos.Stage >= 200) && (score <= -3000))
@@ -67,11 +67,11 @@ namespace PonanzaQuartette.Search
         /// </summary>
         private bool IsTryState(Board pos)
         {
-            if (Coord.Notation(pos.KingPos(0)) == 0x33)
+            if (Coord.Notation(pos.KingPos(Color.Black)) == 51)
             {
                 return true;
             }
-            return (Coord.Notation(pos.KingPos(1)) == 0x3b);
+            return (Coord.Notation(pos.KingPos(Color.White)) == 59);
         }
 
         /// <summary>
@@ -91,78 +91,72 @@ namespace PonanzaQuartette.Search
 
             static SfenStream()
             {
-                Dictionary<string, string> dictionary = new Dictionary<string, string>();
-                dictionary.Add("FU", "P*");
-                dictionary.Add("KY", "L*");
-                dictionary.Add("KE", "N*");
-                dictionary.Add("GI", "S*");
-                dictionary.Add("KI", "G*");
-                dictionary.Add("KA", "B*");
-                dictionary.Add("HI", "R*");
-                CsaToSfen = dictionary;
-                Dictionary<string, string> dictionary2 = new Dictionary<string, string>();
-                dictionary2.Add("FU", "TO");
-                dictionary2.Add("KY", "NY");
-                dictionary2.Add("KE", "NK");
-                dictionary2.Add("GI", "NG");
-                dictionary2.Add("KA", "UM");
-                dictionary2.Add("HI", "RY");
-                PromotePiece = dictionary2;
+                CsaToSfen = new Dictionary<string, string>();
+                CsaToSfen.Add("FU", "P*");
+                CsaToSfen.Add("KY", "L*");
+                CsaToSfen.Add("KE", "N*");
+                CsaToSfen.Add("GI", "S*");
+                CsaToSfen.Add("KI", "G*");
+                CsaToSfen.Add("KA", "B*");
+                CsaToSfen.Add("HI", "R*");
+                PromotePiece = new Dictionary<string, string>();
+                PromotePiece.Add("FU", "TO");
+                PromotePiece.Add("KY", "NY");
+                PromotePiece.Add("KE", "NK");
+                PromotePiece.Add("GI", "NG");
+                PromotePiece.Add("KA", "UM");
+                PromotePiece.Add("HI", "RY");
             }
 
             public SfenStream()
             {
-                for (int i = 1; i <= 9; i++)
+                for (int rank = 1; rank <= 9; rank++)
                 {
-                    for (int j = 1; j <= 9; j++)
+                    for (int file = 1; file <= 9; file++)
                     {
                         // Keys are file digit then rank digit, e.g. file 7 rank 3 gives "73".
-                        string str = j.ToString() + i.ToString();
-                        this.board.Add(str, string.Empty);
+                        this.board.Add(file.ToString() + rank.ToString(), string.Empty);
                     }
                 }
-                Dictionary<string, string> dictionary = this.board;
-                dictionary["11"] = dictionary["19"] = dictionary["91"] = dictionary["99"] = "KY";
-                dictionary["21"] = dictionary["29"] = dictionary["81"] = dictionary["89"] = "KE";
-                dictionary["31"] = dictionary["39"] = dictionary["71"] = dictionary["79"] = "GI";
-                dictionary["41"] = dictionary["49"] = dictionary["61"] = dictionary["69"] = "KI";
-                dictionary["22"] = dictionary["88"] = "KA";
-                dictionary["82"] = dictionary["28"] = "HI";
-                dictionary["51"] = dictionary["59"] = "OU";
-                dictionary["13"] = dictionary["23"] = dictionary["33"] = "FU";
-                dictionary["43"] = dictionary["53"] = dictionary["63"] = "FU";
-                dictionary["73"] = dictionary["83"] = dictionary["93"] = "FU";
-                dictionary["17"] = dictionary["27"] = dictionary["37"] = "FU";
-                dictionary["47"] = dictionary["57"] = dictionary["67"] = "FU";
-                dictionary["77"] = dictionary["87"] = dictionary["97"] = "FU";
+                this.board["11"] = this.board["19"] = this.board["91"] = this.board["99"] = "KY";
+                this.board["21"] = this.board["29"] = this.board["81"] = this.board["89"] = "KE";
+                this.board["31"] = this.board["39"] = this.board["71"] = this.board["79"] = "GI";
+                this.board["41"] = this.board["49"] = this.board["61"] = this.board["69"] = "KI";
+                this.board["22"] = this.board["88"] = "KA";
+                this.board["82"] = this.board["28"] = "HI";
+                this.board["51"] = this.board["59"] = "OU";
+                this.board["13"] = this.board["23"] = this.board["33"] = "FU";
+                this.board["43"] = this.board["53"] = this.board["63"] = "FU";
+                this.board["73"] = this.board["83"] = this.board["93"] = "FU";
+                this.board["17"] = this.board["27"] = this.board["37"] = "FU";
+                this.board["47"] = this.board["57"] = this.board["67"] = "FU";
+                this.board["77"] = this.board["87"] = this.board["97"] = "FU";
             }
 
             public string CsaString(string sfen)
             {
                 // The turn mark is read after the earlier Do calls, so it names the side about to
                 // move.
-                string str = this.turn;
-                string str2 = sfen.Substring(0, 2);
-                string str3 = sfen.Substring(2, 2);
+                string csa = this.turn;
+                string from = sfen.Substring(0, 2);
+                string to = sfen.Substring(2, 2);
                 // A USI drop starts with piece letter plus '*', e.g. "P*5e" becomes "+0055FU".
                 foreach (KeyValuePair<string, string> pair in CsaToSfen)
                 {
-                    if (pair.Value == str2)
+                    if (pair.Value == from)
                     {
-                        return (str + "00" + this.Revert(str3) + pair.Key);
+                        return (csa + "00" + this.Revert(to) + pair.Key);
                     }
                 }
-                str2 = this.Revert(str2);
-                str = str + str2 + this.Revert(str3);
+                from = this.Revert(from);
+                csa = csa + from + this.Revert(to);
                 // A five-character USI move ends in '+', so the CSA string carries the promoted
                 // name of the piece on the origin square.
                 if (sfen.Length == 5)
                 {
-                    str = str + PromotePiece[this.board[str2]];
-                    return str;
+                    return csa + PromotePiece[this.board[from]];
                 }
-                str = str + this.board[str2];
-                return str;
+                return csa + this.board[from];
             }
 
             public void Do(string csa)
@@ -220,8 +214,8 @@ namespace PonanzaQuartette.Search
                 {
                     throw new ArgumentException("sfenSq => " + sfenSq);
                 }
-                int num = ((sfenSq[1] - 'a') + 1);
-                return (sfenSq[0].ToString() + num);
+                int rank = ((sfenSq[1] - 'a') + 1);
+                return (sfenSq[0].ToString() + rank);
             }
         }
     }
