@@ -9,7 +9,7 @@ namespace PonanzaQuartette.Search
         /// Book lookups are skipped once the position's Stage reaches this value; GetMove then
         /// returns null and the caller searches instead.
         /// </summary>
-        private const int DepthMax = 0x37;
+        private const int DepthMax = 55;
         private static ulong[] Keys;
         private static readonly int[] Vals;
 
@@ -35,8 +35,8 @@ namespace PonanzaQuartette.Search
             }
             int sumAll = 0;
             moves.ForEach(t => sumAll += t.Snd);
-            // A summed weight under 5 counts as no book knowledge.
-            if (sumAll < 5)
+            // A summed weight under CountMin counts as no book knowledge.
+            if (sumAll < CountMin)
             {
                 return null;
             }
