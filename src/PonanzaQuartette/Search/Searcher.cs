@@ -37,8 +37,8 @@ namespace PonanzaQuartette.Search
 			if(alpha >= beta)return alpha;
 			int reward;
 			if(height != 0 && pos.DetectRepitation(height, out reward))return reward;
-			// The value 28976 matches the mate threshold used in FutilityPruning.
-			if(height != 0 && !doneNull && pos.DetectNullMove())return 28976 - height;
+			// Value.EVALINF is also the mate threshold used in FutilityPruning.
+			if(height != 0 && !doneNull && pos.DetectNullMove())return Value.EVALINF - height;
 			
 			if(depth <= 0)return this.Quiet(pos, alpha, beta, 0, height, nodeType, PV);
 			
@@ -46,7 +46,7 @@ namespace PonanzaQuartette.Search
 			
 			Boolean isCheck = pos.InCheck();
 			int originalAlpha = alpha;
-			int alphaValue = isCheck ? -32767 : Evaluator.Eval(pos);
+			int alphaValue = isCheck ? Value.NONE : Evaluator.Eval(pos);
 			int newHeight = height + 1;
 
 			//きれいにする。次は1手読む 
@@ -72,7 +72,7 @@ namespace PonanzaQuartette.Search
 			
 			
 			int cmCnt = 0;
-			int bestVal = -32767;
+			int bestVal = Value.NONE;
 			List<Move> bestPV = new List<Move>();
 			
 			foreach(Move move in new MoveGenerator(pos).AllLegalMoves())
@@ -81,7 +81,7 @@ namespace PonanzaQuartette.Search
 				Boolean isCheckMove = pos.IsCheckMove(move);
 				Boolean isTacticalMove = isCheckMove || move.IsCapture() || move.IsPromote();
 				int newDep = depth - 1;
-				int currentValue = -32767;
+				int currentValue = Value.NONE;
 				List<Move> currentPV = null;
 
 #region futility
@@ -159,7 +159,7 @@ namespace PonanzaQuartette.Search
 			}
 			// No move was searched, so the position is mate; a pawn-drop mate flips the sign and
 			// counts as a win for the side to move.
-			if(bestVal == -32767)
+			if(bestVal == Value.NONE)
 			{
 				if(pos.PreMoveIsDropPawn()) return -1 * Value.MateValue(height);
 				return Value.MateValue(height);
@@ -175,12 +175,12 @@ namespace PonanzaQuartette.Search
 		/// </summary>
 		public double Mpn()
 		{
-			double foss = 0;
+			double weightedSum = 0;
 			for(int i = 0; i < AlphaUpData.Length; i++)
 			{
-				foss += AlphaUpData[i] * i;
+				weightedSum += AlphaUpData[i] * i;
 			}
-			return foss / (AlphaUpData.Sum() + 1);
+			return weightedSum / (AlphaUpData.Sum() + 1);
 		}
 		
 		public long NPS()
@@ -200,7 +200,7 @@ namespace PonanzaQuartette.Search
 			if(alpha >= beta)return alpha;
 			
 			Boolean isCheck = pos.InCheck();
-			int standPat = isCheck ? -32767 : Evaluator.Eval(pos);
+			int standPat = isCheck ? Value.NONE : Evaluator.Eval(pos);
 			int bestVal = standPat;
 			
 			if(!isCheck && standPat >= beta)return standPat;
@@ -255,7 +255,7 @@ namespace PonanzaQuartette.Search
 					}
 				}
 			}
-			if(bestVal == -32767)
+			if(bestVal == Value.NONE)
 			{
 				if(pos.PreMoveIsDropPawn()) return -1 * Value.MateValue(height);
 				return Value.MateValue(height);
@@ -266,7 +266,7 @@ namespace PonanzaQuartette.Search
 
 		bool FutilityPruning(int nodeType, int bestVal, bool isTacticalMove, bool inCheck, int newDep, int standPat, int alpha)
 		{
-			return bestVal >= -28976 && //詰みを逃しや無いか確認
+			return bestVal >= -Value.EVALINF && //詰みを逃しや無いか確認
 				!isTacticalMove &&                    //取る手か確認
 				!inCheck &&                           //王手か確認
 				standPat + 350 * newDep <= alpha &&
@@ -282,15 +282,15 @@ namespace PonanzaQuartette.Search
 		Move MateNPly(Board pos, int depth)
 		{
 			if(depth < 0)return null;
-			bool isChecked = depth % 2 == 1;
-			foreach(Move move in isChecked 
+			bool attacking = depth % 2 == 1;
+			foreach(Move move in attacking 
 				? new MoveGenerator(pos).CheckMove(depth)
 				: new MoveGenerator(pos).Quiet(0))
 			{
 				pos.Do(move);
-				bool flag = MateNPly(pos, depth - 1) == null;
+				bool unanswered = MateNPly(pos, depth - 1) == null;
 				pos.UnDo(move);
-				if(flag)return move;
+				if(unanswered)return move;
 			}
 			
 			return null;
