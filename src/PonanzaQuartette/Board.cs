@@ -113,26 +113,26 @@ namespace PonanzaQuartette
             {
                 // The first rank starts at index 38 and each rank is 17 squares further on, with
                 // padding around the playable area.
-                int x = 38 + 17 * y;
-                for (int xx = 0; xx < sfenToken[y].Length; xx++)
+                int sq = 38 + 17 * y;
+                for (int i = 0; i < sfenToken[y].Length; i++)
                 {
-                    string pieceStr = new string(sfenToken[y][xx], 1);
+                    string pieceStr = new string(sfenToken[y][i], 1);
                     if (pieceStr == "+")
                     {
-                        pieceStr += new string(sfenToken[y][++xx], 1);
+                        pieceStr += new string(sfenToken[y][++i], 1);
                     }
 
-                    int x1 = 0;
-                    if (int.TryParse(pieceStr, out x1))
+                    int emptyCount = 0;
+                    if (int.TryParse(pieceStr, out emptyCount))
                     {
-                        for (int xxx = 0; xxx < x1; xxx++)
+                        for (int k = 0; k < emptyCount; k++)
                         {
-                            square[x++] = 0;
+                            square[sq++] = 0;
                         }
                     }
                     else
                     {
-                        square[x++] = pieceToString.IndexOf(pieceStr);
+                        square[sq++] = pieceToString.IndexOf(pieceStr);
                     }
                 }
             }
@@ -652,39 +652,39 @@ namespace PonanzaQuartette
             }
 
             // 遠方駒の間に敵王がいないか
-            int dd = move.From();
-            int inc1 = Coord.DeltaToInc(oppKingPos - dd);
+            int from = move.From();
+            int inc = Coord.DeltaToInc(oppKingPos - from);
 
             // A zero increment means the from square does not line up with the enemy king. An
             // increment of 33 or more is excluded from the line test.
-            if (inc1 == 0 || Math.Abs(inc1) >= 33)
+            if (inc == 0 || Math.Abs(inc) >= 33)
             {
                 return false;
             }
 
-            int dd1 = dd;
+            int ahead = from;
             // The scan stops at the destination square because the moving piece will block that
             // line after the move.
-            do dd1 += inc1;
-            while (square[dd1] == 0 && dd1 != to);
+            do ahead += inc;
+            while (square[ahead] == 0 && ahead != to);
 
-            if (dd1 != oppKingPos)
+            if (ahead != oppKingPos)
             {
                 return false;
             }
 
-            int dd2 = dd;
+            int behind = from;
             // The backward scan finds the first piece behind the from square. It gives a
             // discovered check only if it belongs to the mover and slides along this direction.
-            do dd2 -= inc1;
-            while (square[dd2] == 0 && dd2 != to);
-            int pp = square[dd2];
+            do behind -= inc;
+            while (square[behind] == 0 && behind != to);
+            int piece = square[behind];
 
             return
-            pp != 0 &&
-            pp != 32 &&
-            Piece.ColorIs(pp) == prev &&
-            Piece.IsSlider(pp, inc1);
+            piece != 0 &&
+            piece != Piece.Wall &&
+            Piece.ColorIs(piece) == prev &&
+            Piece.IsSlider(piece, inc);
         }
 
         /// <summary>
@@ -692,7 +692,7 @@ namespace PonanzaQuartette
         /// at a time, up to 20 plies. A matching board with a matching hand scores as a draw value
         /// whose sign depends on the height parity.
         /// </summary>
-        public bool DetectRepitation(int height, out int val)
+        public bool DetectRepetition(int height, out int val)
         {
             val = -32767;
             for (int ss = Stage - 2; ; ss -= 2)
@@ -714,11 +714,11 @@ namespace PonanzaQuartette
                                 // The mask picks out bits in the packed hand key. If none of them
                                 // change, one hand only grew compared with the earlier position,
                                 // which is scored as a gain of ±30000.
-                                return ((newKey - oldKey) & 153231904) == 0 ? true : false;
+                                return ((newKey - oldKey) & 153231904) == 0;
                             }
                             else
                             {
-                                return ((oldKey - newKey) & 153231904) == 0 ? true : false;
+                                return ((oldKey - newKey) & 153231904) == 0;
                             }
                         };
 

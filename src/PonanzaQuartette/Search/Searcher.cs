@@ -36,7 +36,7 @@ namespace PonanzaQuartette.Search
 			// returns at once.
 			if(alpha >= beta)return alpha;
 			int reward;
-			if(height != 0 && pos.DetectRepitation(height, out reward))return reward;
+			if(height != 0 && pos.DetectRepetition(height, out reward))return reward;
 			// Value.EVALINF is also the mate threshold used in FutilityPruning.
 			if(height != 0 && !doneNull && pos.DetectNullMove())return Value.EVALINF - height;
 			
