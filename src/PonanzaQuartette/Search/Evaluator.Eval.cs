@@ -24,9 +24,9 @@ namespace PonanzaQuartette.Search
                                                        let y = Coord.Y(i)
                                                        let p = Coord.X(j)
                                                        let q = Coord.Y(j)
-                                                       let iram = Math.Abs(x - p)
-                                                       let jiram = Math.Abs(y - q)
-                                                       select (7 - Math.Min(iram, jiram)) * Scale / 36
+                                                       let fileGap = Math.Abs(x - p)
+                                                       let rankGap = Math.Abs(y - q)
+                                                       select (7 - Math.Min(fileGap, rankGap)) * Scale / 36
                                                        ).ToArray()
                                               ).ToArray();
 
