@@ -24,7 +24,7 @@ namespace PonanzaQuartette
         /// <summary>
         /// 駒の交換値: 成駒か否か
         /// </summary>
-        public static readonly int[] ExchageValue = new int[32] {
+        public static readonly int[] ExchangeValue = new int[32] {
             0,
             200, 860, 900, 1280, 1380, 1780, 2080,
             30000,

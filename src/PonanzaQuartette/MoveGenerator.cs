@@ -263,7 +263,7 @@ namespace PonanzaQuartette
                 Move m = sorted[i];
                 // MVV-LVA for captures, above every quiet move.
                 keys[i] = m.IsCapture()
-                    ? -(1 << 30) - Material.ExchageValue[m.Capture()] * 16384 + Material.PieceValue[m.FromKind()]
+                    ? -(1 << 30) - Material.ExchangeValue[m.Capture()] * 16384 + Material.PieceValue[m.FromKind()]
                     : -history[m.FromKind()][m.To()];
             }
             Array.Sort(keys, sorted);
