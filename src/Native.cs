@@ -152,17 +152,17 @@ public class Native : MonoBehaviour {
 		// In practice mode a null or empty name becomes "guest". Outside practice mode a null name
 		// is returned as null.
 		if (PracticeSetting.PracticeMode) {
-			string rt;
+			string name;
 			if( onIPhone ){
-				rt = _GetName();
+				name = _GetName();
 			}else {
-                rt = Global.GetName();
+                name = Global.GetName();
             }
 
-			if (string.IsNullOrEmpty (rt)){
+			if (string.IsNullOrEmpty (name)){
                 return "guest";
 			}
-			return rt.ToLower ();
+			return name.ToLower ();
 		}
 		if( onIPhone ){
 			string name = _GetName();
@@ -190,17 +190,15 @@ public class Native : MonoBehaviour {
         } else if (onWebPlayer) {
             // Substring(0, 3) throws if operatingSystem is shorter than 3 characters. For example,
             // "Windows 7" gives "win", then "webpwin" followed by the hash.
-            string udid = "webp" + SystemInfo.operatingSystem.Substring(0, 3).Replace(" ", string.Empty).ToLower() + Utility.GetHashedUdid();
-            return udid;
+            return "webp" + SystemInfo.operatingSystem.Substring(0, 3).Replace(" ", string.Empty).ToLower() + Utility.GetHashedUdid();
         } else {
-            string udid = "ot" + SystemInfo.operatingSystem.Substring(0, 3).Replace(" ", string.Empty).ToLower() + Utility.GetHashedUdid();
-            return udid;
+            return "ot" + SystemInfo.operatingSystem.Substring(0, 3).Replace(" ", string.Empty).ToLower() + Utility.GetHashedUdid();
         }
 	}
-    static string osName=null;
+    static string terminalName=null;
     public static string MyTerminal(){
         // Computed once and cached, so a later change in IsTablet or the product name is not seen.
-        return osName ?? (osName = (onIPhone? (IsTablet()? "iTab" : "iPho") : (
+        return terminalName ?? (terminalName = (onIPhone? (IsTablet()? "iTab" : "iPho") : (
                                 onAndroid? (IsTablet()? "ATab_" + WebMediator.GetProductName() : "Andr_"+WebMediator.GetProductName()) : (
                                 onWebPlayer? "WebP_" +WebMediator.GetProductName() : "othe"+WebMediator.GetProductName())
                             )));
