@@ -13,7 +13,7 @@ public class WebViewInterface : WebViewInterfaceBase
 	public event System.Action _ObjCreate;
 	public event System.Action _ObjDestroy;
 
-	public static string versionURL = "?v=" + (Native.onWebPlayer ? "webplayer_" : "android_" ) + "2.5.4";
+	public static string versionURL = "?v=" + (Native.onWebPlayer ? "webplayer_" : "android_" ) + Native.appVersion;
 
 	protected override void Start ()
 	{
@@ -180,24 +180,23 @@ public class WebViewInterface : WebViewInterfaceBase
 	private void OnSet()
 	{
 		string secret = Global.sharedSecret;
-		string digestM = Utility.Sha1HexDigest(Native.MyUdid() + secret);
+		string udidDigest = Utility.Sha1HexDigest(Native.MyUdid() + secret);
 		// The udid path and digest are appended in both branches; a logged-in user gets an extra
 		// name and digest segment in front of them.
-		string query = "/" + Native.MyUdid() + "/" + digestM + versionURL;
+		string udidPath = "/" + Native.MyUdid() + "/" + udidDigest + versionURL;
 		
 		if (Global.IsLogin() == false) {
-			string url = Global.apiServer + "/setup" + query;
+			string url = Global.apiServer + "/setup" + udidPath;
 			ActivateWebView(url);
 		} else {
 			string digest = Utility.Sha1HexDigest(Native.MyName() + Native.MyToken() + secret);
-			ActivateWebView(Global.apiServer + "/setup/" + Native.MyName() + "/" + digest + query);
+			ActivateWebView(Global.apiServer + "/setup/" + Native.MyName() + "/" + digest + udidPath);
 		}
 	}
 	
 	private void OnConventionRanking()
 	{
-		string url = Competition.rankingUrl;
-		ActivateWebView(url);
+		ActivateWebView(Competition.rankingUrl);
 	}
 
 	protected override void ActivateWebView(string url, int left, int top, int right, int bottom)
