@@ -53,9 +53,9 @@ public class Opening : MonoBehaviour
         // Only one alert per frame, and messages are not read while alerts are pending.
         if (MyTcpip.AlertQueue.Count > 0)
         {
-            string url = MyTcpip.AlertQueue.Dequeue();
-            string btnText = MyTcpip.AlertQueue.Dequeue();
-            Native.Alert(url, btnText);
+            string title = MyTcpip.AlertQueue.Dequeue();
+            string message = MyTcpip.AlertQueue.Dequeue();
+            Native.Alert(title, message);
         }
         else
         {
