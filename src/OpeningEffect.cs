@@ -25,8 +25,8 @@ public class OpeningEffect : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        var obj = GameObject.FindGameObjectWithTag("WebView");
-        webView = obj != null ? obj.GetComponent<WebViewInterface>() : null;
+        var webViewObject = GameObject.FindGameObjectWithTag("WebView");
+        webView = webViewObject != null ? webViewObject.GetComponent<WebViewInterface>() : null;
         if (webView != null)
         {
             // The WebView events pause and resume the effects; without that object they always
