@@ -18,8 +18,7 @@ public class RRInappBillingPluginKit
 		string token = Native.MyToken();
 		string url = Global.apiServer + "/users/add_android_item/" + name;
 		object[] arguments = { productId.ToString(), url, name, token, Global.sharedSecret};
-		bool resule = currentActivity.Call<bool>("BuyItem", arguments);		
-		return resule;
+		return currentActivity.Call<bool>("BuyItem", arguments);
 	}
 #endif
 }
