@@ -22,7 +22,7 @@ public class MyWWW : MonoBehaviour
 	/// <summary>
 	/// Each formation tag is shown only once until Init clears this set.
 	/// </summary>
-	private static HashSet<string> done = new HashSet<string>();
+	private static HashSet<string> shownTags = new HashSet<string>();
 	/// <summary>
 	/// www and wwwKakoiVoice are always set and cleared together; Update dereferences both when www
 	/// is non-null.
@@ -35,29 +35,29 @@ public class MyWWW : MonoBehaviour
 	private class VoiceListData
 	{
 		public int id { get; private set; }
-		public int num { get; private set; }
+		public int count { get; private set; }
 		public string folder { get; private set; }
-		public string[] name { get; private set; }
+		public string[] names { get; private set; }
 		/// <summary>
 		/// Line format is id,count,folder,name1..nameCount; a malformed line throws from int.Parse
 		/// or the index.
 		/// </summary>
-		public void Init(string str)
+		public void Init(string line)
 		{
-			string[] list = str.Split( new char[]{ ',' } );
-			id = int.Parse(list[ 0 ]);
-			num = int.Parse(list[ 1 ]);
-			folder = list[ 2 ].Trim();
-			name = new string[ num ];
-			for( int i = 0; i < num; ++i )
+			string[] fields = line.Split( new char[]{ ',' } );
+			id = int.Parse(fields[ 0 ]);
+			count = int.Parse(fields[ 1 ]);
+			folder = fields[ 2 ].Trim();
+			names = new string[ count ];
+			for( int i = 0; i < count; ++i )
 			{
-				name[ i ] = list[ 3 + i ].Trim();
+				names[ i ] = fields[ 3 + i ].Trim();
 			}
 		}
 		public string GetName()
 		{
-			int num = Random.Range(0, this.num);
-			return name[ num ];
+			int index = Random.Range(0, count);
+			return names[ index ];
 		}
 	}
 	private static VoiceListData[] voiceList = null;
@@ -82,27 +82,25 @@ public class MyWWW : MonoBehaviour
 				Invoke("DownLoadVoiceList", 10f);
 				return;
 			}
-			string txt = text;
-			txt = txt.TrimEnd(new char[]{'\n','\r'});
-			string[] list = txt.Split(new char[]{'\n'});
+			string[] lines = text.TrimEnd(new char[]{'\n','\r'}).Split(new char[]{'\n'});
 			// Blank lines still get an uninitialised entry, so their index exists but has a null
 			// folder and name array.
-			voiceList = new VoiceListData[ list.Length ];
-			for( int i = 0; i < list.Length; ++i )
+			voiceList = new VoiceListData[ lines.Length ];
+			for( int i = 0; i < lines.Length; ++i )
 			{
 				voiceList[ i ] = new VoiceListData();
-				if (string.IsNullOrEmpty(list[i]))
+				if (string.IsNullOrEmpty(lines[i]))
 				{
 					continue;
 				}
-				voiceList[ i ].Init( list[ i ] );
+				voiceList[ i ].Init( lines[ i ] );
 			}
 		}, soundBaseUrl + "voicelist.csv", 20f) );
 	}
 
 	private static void Init()
 	{
-		done.Clear();
+		shownTags.Clear();
 		www = null;
 		wwwKakoiVoice = null;
 		wwwSound = null;
@@ -190,57 +188,57 @@ public class MyWWW : MonoBehaviour
 		// Only the first tag not yet shown starts a download; later tags in the same move wait for
 		// another call. A new request disposes and replaces any pending one.
 		string[] moveList = move.Split(new char[]{' '});
-		foreach( var one in moveList )
+		foreach( var effectTag in moveList )
 		{
-			if( one.Contains( "kakoi_" ) )
+			if( effectTag.Contains( "kakoi_" ) )
 			{
-				if (!done.Contains( one ) )
+				if (!shownTags.Contains( effectTag ) )
 				{
 					lastCastleTime = Time.time;
-					done.Add( one );
-					string str = one.Replace( "kakoi_", string.Empty );
+					shownTags.Add( effectTag );
+					string fileName = effectTag.Replace( "kakoi_", string.Empty );
 					if (www != null) { www.Dispose(); wwwKakoiVoice.Dispose(); }
-					www = new WWW( kakoiUrl + str + imageSuffix );
-					wwwKakoiVoice = new WWW( soundKakoiUrl + str + soundExtension );
+					www = new WWW( kakoiUrl + fileName + imageSuffix );
+					wwwKakoiVoice = new WWW( soundKakoiUrl + fileName + soundExtension );
 					break;
 				}
 			}
-			else if( one.Contains( "tesuji_" ) )
+			else if( effectTag.Contains( "tesuji_" ) )
 			{
-				if( !done.Contains( one ) )
+				if( !shownTags.Contains( effectTag ) )
 				{
-					done.Add( one );
-					string str = one.Replace( "tesuji_", string.Empty );
+					shownTags.Add( effectTag );
+					string fileName = effectTag.Replace( "tesuji_", string.Empty );
 					lastCastleTime = Time.time;
 					if (www != null) { www.Dispose(); wwwKakoiVoice.Dispose(); }
-					www = new WWW( tesujiUrl + str + imageSuffix );
-					wwwKakoiVoice = new WWW( soundTesujiUrl + str + soundExtension );
+					www = new WWW( tesujiUrl + fileName + imageSuffix );
+					wwwKakoiVoice = new WWW( soundTesujiUrl + fileName + soundExtension );
 					break;
 				}
 			}
-			else if( one.Contains( "senpou_" ) )
+			else if( effectTag.Contains( "senpou_" ) )
 			{
-				if( !done.Contains( one ) )
+				if( !shownTags.Contains( effectTag ) )
 				{
-					done.Add( one );
-					string str = one.Replace( "senpou_", string.Empty );
+					shownTags.Add( effectTag );
+					string fileName = effectTag.Replace( "senpou_", string.Empty );
 					lastCastleTime = Time.time;
 					if (www != null) { www.Dispose(); wwwKakoiVoice.Dispose(); }
-					www = new WWW( senpouUrl + str + imageSuffix );
-					wwwKakoiVoice = new WWW( soundSenpouUrl + str + soundExtension );
+					www = new WWW( senpouUrl + fileName + imageSuffix );
+					wwwKakoiVoice = new WWW( soundSenpouUrl + fileName + soundExtension );
 					break;
 				}
 			}
-			else if( one.Contains( "special_" ) )
+			else if( effectTag.Contains( "special_" ) )
 			{
-				if( !done.Contains( one ) )
+				if( !shownTags.Contains( effectTag ) )
 				{
-					done.Add( one );
-					string str = one.Replace( "special_", string.Empty );
+					shownTags.Add( effectTag );
+					string fileName = effectTag.Replace( "special_", string.Empty );
 					lastCastleTime = Time.time;
 					if (www != null) { www.Dispose(); wwwKakoiVoice.Dispose(); }
-					www = new WWW( specialUrl + str + imageSuffix );
-					wwwKakoiVoice = new WWW( soundSpecialUrl + str + soundExtension );
+					www = new WWW( specialUrl + fileName + imageSuffix );
+					wwwKakoiVoice = new WWW( soundSpecialUrl + fileName + soundExtension );
 					break;
 				}
 			}
