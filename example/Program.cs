@@ -88,21 +88,21 @@ public class Host
     /// <summary>Takes one command; false on quit.</summary>
     public bool Command(string line)
     {
-        string[] w = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        if (w.Length == 0) return true;
+        string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) return true;
         try
         {
-            switch (w[0])
+            switch (words[0])
             {
                 case "quit": return false;
-                case "wait": waitUntil = Time.time + float.Parse(w[1]); break;
-                case "tap": Tap(float.Parse(w[1]), float.Parse(w[2])); break;
-                case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); releaseIn = 4; break;
-                case "press": Press(w[1], w.Length > 2 ? w[2] : null, w.Length > 3 ? string.Join(" ", w.Skip(3)) : null); break;
-                case "web": WebMediator.Post(w[1], w.Skip(2).Select(a => a.Split(new[] { '=' }, 2)).ToDictionary(a => a[0], a => a.Length > 1 ? Uri.UnescapeDataString(a[1].Replace('+', ' ')) : string.Empty)); break;
-                case "answer": Answer(w[1]); break;
-                case "pause": Broadcast("OnApplicationPause", w.Length < 2 || w[1] != "off"); break;
-                case "show": Show(w.Length > 1 ? w[1] : string.Empty); break;
+                case "wait": waitUntil = Time.time + float.Parse(words[1]); break;
+                case "tap": Tap(float.Parse(words[1]), float.Parse(words[2])); break;
+                case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); releaseIn = 4; break;
+                case "press": Press(words[1], words.Length > 2 ? words[2] : null, words.Length > 3 ? string.Join(" ", words.Skip(3)) : null); break;
+                case "web": WebMediator.Post(words[1], words.Skip(2).Select(a => a.Split(new[] { '=' }, 2)).ToDictionary(a => a[0], a => a.Length > 1 ? Uri.UnescapeDataString(a[1].Replace('+', ' ')) : string.Empty)); break;
+                case "answer": Answer(words[1]); break;
+                case "pause": Broadcast("OnApplicationPause", words.Length < 2 || words[1] != "off"); break;
+                case "show": Show(words.Length > 1 ? words[1] : string.Empty); break;
                 default: Runtime.Print("? commands: wait s | tap x y | key escape|menu | press object [method [arg]] | web path key=value... | answer n | pause [off] | show [prefix] | quit"); break;
             }
         }

@@ -94,25 +94,25 @@ namespace Servers
 
         void Handle(Conn c, string line)
         {
-            string[] a = line.Split(' ');
+            string[] words = line.Split(' ');
             Game g = c.Game;
-            switch (a[0])
+            switch (words[0])
             {
                 case "PING":
                     c.Send("PONG");
                     break;
                 case "NEWS":      // NEWS rand version name token addInfo (guest)
-                    Login(c, a.Length > 3 ? a[3] : "guest", true);
+                    Login(c, words.Length > 3 ? words[3] : "guest", true);
                     break;
                 case "NEWSEX":    // NEWSEX rand name token addInfo
-                    Login(c, a.Length > 2 ? a[2] : "guest", false);
+                    Login(c, words.Length > 2 ? words[2] : "guest", false);
                     break;
                 case "RECONNECT": // RECONNECT name token gameId version
-                    Reconnect(c, a[1], a.Length > 3 ? a[3] : string.Empty);
+                    Reconnect(c, words[1], words.Length > 3 ? words[3] : string.Empty);
                     break;
                 case "ASKGAME":   // ASKGAME name token version t:mode
-                    string mode = a.Where(x => x.StartsWith("t:")).Select(x => x.Substring(2)).FirstOrDefault() ?? string.Empty;
-                    AskGame(c, a[1], mode);
+                    string mode = words.Where(x => x.StartsWith("t:")).Select(x => x.Substring(2)).FirstOrDefault() ?? string.Empty;
+                    AskGame(c, words[1], mode);
                     break;
                 case "AGREE":
                     if (g != null) Agree(g);
@@ -130,8 +130,8 @@ namespace Servers
                     lock (g)
                     {
                         if (!g.Started || g.Over) break;
-                        if (a[0] == "TIMEOUT") g.ClientLeft = 0;
-                        Finish(g, false, a[0] == "TORYO" ? "client resigned" : "client timed out");
+                        if (words[0] == "TIMEOUT") g.ClientLeft = 0;
+                        Finish(g, false, words[0] == "TORYO" ? "client resigned" : "client timed out");
                     }
                     break;
                 case "GOD":
