@@ -97,7 +97,7 @@ public class Host
                 case "quit": return false;
                 case "wait": waitUntil = Time.time + float.Parse(words[1]); break;
                 case "tap": Tap(float.Parse(words[1]), float.Parse(words[2])); break;
-                case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); releaseIn = 4; break;
+                case "key": Input.PressKey(Enum.Parse<KeyCode>(words[1], true)); releaseIn = 4; break;
                 case "press": Press(words[1], words.Length > 2 ? words[2] : null, words.Length > 3 ? string.Join(" ", words.Skip(3)) : null); break;
                 case "web": WebMediator.Post(words[1], words.Skip(2).Select(a => a.Split(new[] { '=' }, 2)).ToDictionary(a => a[0], a => a.Length > 1 ? Uri.UnescapeDataString(a[1].Replace('+', ' ')) : string.Empty)); break;
                 case "answer": Answer(words[1]); break;

@@ -76,8 +76,7 @@ namespace Servers
                     type = "text/plain; charset=utf-8";
                     Dictionary<string, string> form = ReadForm(req);
                     posted = " " + string.Join("&", form.Keys.Select(k => k + "=" + form[k]));
-                    string text = Post(path, form, out status);
-                    body = Encoding.UTF8.GetBytes(text);
+                    body = Encoding.UTF8.GetBytes(Post(path, form, out status));
                 }
                 else if (path == "/voicelist.csv")
                 {

@@ -142,7 +142,7 @@ namespace UnityEngine
         public string error { get { return isDone ? errorValue : null; } }
         public byte[] bytes { get { return isDone && body != null ? body : new byte[0]; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
-        public Texture2D texture { get { var t = new Texture2D(1, 1) { name = url.Substring(url.LastIndexOf('/') + 1) }; return t; } }
+        public Texture2D texture { get { return new Texture2D(1, 1) { name = url.Substring(url.LastIndexOf('/') + 1) }; } }
         public AudioClip GetAudioClip(bool threeD) { return AudioClip.Create(url.Substring(url.LastIndexOf('/') + 1), 1f); }
         public void Dispose() { }
         public static string EscapeURL(string s) { return s == null ? null : Uri.EscapeDataString(s).Replace("%20", "+"); }

@@ -117,7 +117,7 @@ namespace UnityEngine
             Guard(() =>
             {
                 result = m.Invoke(c, args);
-                if (result is IEnumerator && c is MonoBehaviour mb) mb.StartCoroutine((IEnumerator)result, method);
+                if (result is IEnumerator routine && c is MonoBehaviour mb) mb.StartCoroutine(routine, method);
             });
             return result;
         }
