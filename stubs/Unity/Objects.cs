@@ -17,8 +17,8 @@ namespace UnityEngine
 
         public static bool operator ==(Object a, Object b)
         {
-            bool an = ReferenceEquals(a, null) || a.destroyed, bn = ReferenceEquals(b, null) || b.destroyed;
-            if (an || bn) return an && bn;
+            bool aNull = ReferenceEquals(a, null) || a.destroyed, bNull = ReferenceEquals(b, null) || b.destroyed;
+            if (aNull || bNull) return aNull && bNull;
             return ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) { return !(a == b); }
@@ -213,10 +213,10 @@ namespace UnityEngine
             if (parent != null) copy.transform.SetParentRaw(parent);
             foreach (var c in Components.Where(c => !(c is Transform) && !c.destroyed))
             {
-                var cc = (Component)Activator.CreateInstance(c.GetType(), true);
-                cc.Attach(copy);
-                copy.Components.Add(cc);
-                map[c] = cc;
+                var componentCopy = (Component)Activator.CreateInstance(c.GetType(), true);
+                componentCopy.Attach(copy);
+                copy.Components.Add(componentCopy);
+                map[c] = componentCopy;
             }
             foreach (Transform child in transform.Children.ToList()) child.gameObject.CloneTree(copy.transform, map);
             return copy;
