@@ -10,7 +10,7 @@ using UnityEngine;
 
 public static class Program
 {
-    const float FrameTime = 1f / 30f;
+    public const float FrameTime = 1f / 30f;
 
     public static int Main(string[] args)
     {
@@ -74,7 +74,7 @@ public class Host
     }
 
     /// <summary>Runs frames for a number of seconds of game time at once (tests).</summary>
-    public void Run(float seconds, float deltaTime = 1f / 30f)
+    public void Run(float seconds, float deltaTime = Program.FrameTime)
     {
         for (float t = 0; t < seconds || !Idle; t += deltaTime) Frame(deltaTime);
     }
