@@ -30,7 +30,6 @@ public class Game : IDisposable
     }
 
     public static int MatchPort { get { return match.Port; } }
-    public static int WebPort { get { return webPort; } }
 
     public Game(bool local = true)
     {
