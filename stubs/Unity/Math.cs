@@ -109,7 +109,7 @@ namespace UnityEngine
     {
         static readonly System.Random rng = new System.Random();
         public static float value { get { lock (rng) return (float)rng.NextDouble(); } }
-        /// <summary>Integer range: min inclusive, max exclusive (min when max is not above it... as Unity: swapped bounds give a value in between).</summary>
+        /// <summary>Integer range: min inclusive, max exclusive (min when they are equal; as in Unity, swapped bounds give a value in between).</summary>
         public static int Range(int min, int max)
         {
             if (min == max) return min;
