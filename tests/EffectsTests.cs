@@ -41,7 +41,7 @@ public class EffectsTests
         for (int frame = 0; frame < 600; frame++)
         {
             if (frame == 300) TotalGameNum.SetTotalGame(900, 5f); // a lower report does not take the count back
-            Runtime.Frame(1f / 30);
+            Runtime.Frame(Program.FrameTime);
             shown.Add(int.Parse(label.text.Substring("games ".Length), NumberStyles.AllowThousands, CultureInfo.CurrentCulture));
         }
         Runtime.Reset();
