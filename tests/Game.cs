@@ -54,7 +54,7 @@ public class Game : IDisposable
     public void Run(float seconds) { Host.Run(seconds); }
     public void Do(string command) { Host.Command(command); Host.Run(0.1f); }
 
-    /// <summary>Runs frames until the condition holds, failing after the given seconds of game time.</summary>
+    /// <summary>Runs frames until the condition holds, failing after the given seconds of real time.</summary>
     public void Until(Func<bool> condition, float seconds = 20)
     {
         var clock = System.Diagnostics.Stopwatch.StartNew();
