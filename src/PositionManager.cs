@@ -689,26 +689,25 @@ public class PositionManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The arguments are passed to FugouToVector3 swapped, so the stand is laid out along x at row
-	/// 9.4 for us and -1.3 for the other side.
+	/// The stand is laid out along x at rank 9.4 for us and -1.3 for the other side.
 	/// </summary>
 	Vector3 StandPosition(int color, int index, out float size) {
 		size = 1f;
-		int num = 0;
-		float file = color == 0 ? 9.4f : -1.3f;
-		float rank = color == 0 ? 8 - index : index * 0.95f + 1.5f;
+		int kinds = 0;
+		float rank = color == 0 ? 9.4f : -1.3f;
+		float file = color == 0 ? 8 - index : index * 0.95f + 1.5f;
 		if (color == 1)
 			foreach (KeyValuePair<string, int> st in StandPieceNum) {
 				if (st.Key.Contains ("_E") && st.Value >= 1)
-					++num;
+					++kinds;
 			}
-		// Only the other side can reach num >= 5. Its stand then shrinks to 0.85 with spacing 0.73
+		// Only the other side can reach kinds >= 5. Its stand then shrinks to 0.85 with spacing 0.73
 		// so the pieces fit.
-		if (num >= 5) {
+		if (kinds >= 5) {
 			size = 0.85f;
-			rank = index * 0.73f + 1.5f;
+			file = index * 0.73f + 1.5f;
 		}
-		return FugouToVector3 (rank, file);
+		return FugouToVector3 (file, rank);
 	}
 
 	/// <summary>
