@@ -286,13 +286,13 @@ public class PositionManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// With scatter set, the point snaps to a square centre. Without it, the raw position is kept
+	/// With snap set, the point snaps to a square centre. Without it, the raw position is kept
 	/// for distance checks. Below the board, rank 9.4 is the row where our stand pieces sit.
 	/// </summary>
-	Vector3 InputToVector3(Vector3 input, bool scatter = true) {
+	Vector3 InputToVector3(Vector3 input, bool snap = true) {
 		float file;
 		float rank;
-		if (scatter) {
+		if (snap) {
 			file = 8 - (int)((input.x - 0.02167f) / 0.96043f * 9);
 			rank = 8 - (int)((input.y - 0.1108f) / 0.6998f * 9);
 		} else {
@@ -440,8 +440,7 @@ public class PositionManager : MonoBehaviour {
 		}
 		if (activePieceFrom == 0) {
 			string matchMask = "00" + fugou.ToString() + activeDropPT;
-			List<string> moves = GlobalManager.GetMoves();
-			legalMoves = moves
+			legalMoves = GlobalManager.GetMoves()
 				.Where(m => m.Substring(1, 6) == matchMask)
 				.ToList();
 		} else {
@@ -449,8 +448,7 @@ public class PositionManager : MonoBehaviour {
 			if (inputUp && activePieceFrom == fugou)
 				return;
 			string matchMask = activePieceFrom.ToString() + fugou.ToString();
-			List<string> moves = GlobalManager.GetMoves();
-			legalMoves = moves
+			legalMoves = GlobalManager.GetMoves()
 				.Where(m => m.Substring(1, 4) == matchMask)
 				.ToList();
 		}
@@ -503,14 +501,14 @@ public class PositionManager : MonoBehaviour {
 
 		// Each key is a base piece and each value is its promoted type. Gold and king have no
 		// entry.
-		Dictionary<string, string> NariPair = new Dictionary<string, string> {
+		Dictionary<string, string> nariPair = new Dictionary<string, string> {
 			{ "FU", "TO" },{ "KY", "NY" },{ "KE", "NK" },{ "GI", "NG" },{ "KA", "UM" },{ "HI", "RY" }
 		};
 		string pieceType = Board [activePieceFrom].pieceType.Substring (0, 2);
 		// A touch right of about -0.4 from the popup centre chooses promotion, and anything
 		// further left chooses the plain piece.
 		if (xdif >= -0.4f) {
-			pieceType = NariPair [pieceType];
+			pieceType = nariPair [pieceType];
 		}
 		string move = legalMoves.Find (s => s.Split (' ') [0].Contains (pieceType));
 		Destroy (pieceChoice);
@@ -548,13 +546,13 @@ public class PositionManager : MonoBehaviour {
 	void KishinMove(string move) {
 		int fromPos = int.Parse (move.Substring (1, 2));
 		if (fromPos == 0) {
-			string test = move.Substring (5, 2) + "_F";
+			string standType = move.Substring (5, 2) + "_F";
 			foreach (PieceObject go in Stand [0]) {
-				if (go.pieceType == test) {
-					test = move.Substring (5, 2) + "_L";
-					go.go.SetTexture ("Pieces/" + test);
+				if (go.pieceType == standType) {
+					standType = move.Substring (5, 2) + "_L";
+					go.go.SetTexture ("Pieces/" + standType);
 					go.go.GetComponent<MeshFilter> ().mesh = simpleMesh;
-					go.pieceType = test;
+					go.pieceType = standType;
 					return;
 				}
 			}
@@ -577,13 +575,13 @@ public class PositionManager : MonoBehaviour {
 		// promoted code from chars 5-6.
 		string newpt = move.Substring (5, 2) + (move [0] == '+' ? "_F" : "_E");
 		if (fromPos == 0) {	//駒台から
-			StandRefrech (move, false);
+			StandRefresh (move, false);
 		} else
 			Destroy (Board [fromPos].go);
 		// The stand is refreshed before the captured piece is destroyed and replaced, because
-		// StandRefrech reads its type from Board[toPos].
+		// StandRefresh reads its type from Board[toPos].
 		if (Board [toPos] != null && Board [toPos].go != null) {	//取った
-			StandRefrech (move, true);
+			StandRefresh (move, true);
 			Destroy (Board [toPos].go);
 		}
 		PieceInstantiate (newpt, toPos);
@@ -632,7 +630,7 @@ public class PositionManager : MonoBehaviour {
 	/// This rebuilds one side's stand from scratch from StandPieceNum after adding or removing one
 	/// piece. Captured promoted pieces go back as their base type.
 	/// </summary>
-	void StandRefrech(string move, bool capture) {
+	void StandRefresh(string move, bool capture) {
 		int pieceColor = move [0] == '+' ? 0 : 1;
 		foreach (var go in Stand [pieceColor]) {
 			Destroy (go.go);
@@ -641,7 +639,7 @@ public class PositionManager : MonoBehaviour {
 		}
 		Stand [pieceColor].Clear ();
 
-		string s = pieceColor == 0 ? "_F" : "_E";
+		string suffix = pieceColor == 0 ? "_F" : "_E";
 		if (capture) {
 			int pos = int.Parse (move.Substring (3, 2));
 			string t = Board [pos].pieceType.Substring (0, 2);
@@ -653,17 +651,17 @@ public class PositionManager : MonoBehaviour {
 			else if (t == "UM") t = "KA";
 			else if (t == "RY") t = "HI";
 
-			t += s;
+			t += suffix;
 			++StandPieceNum [t];
 		} else {
 			string t = move.Substring (5, 2) + (move [0] == '+' ? "_F" : "_E");
 			--StandPieceNum [t];
 		}
 		foreach (var st in StandPieceNum) {
-			int num = st.Value;
+			int count = st.Value;
 			string pt = st.Key;
 			// Counts are shared for both sides, so only keys with this side's suffix are drawn.
-			if (num == 0 || !pt.Contains(s))
+			if (count == 0 || !pt.Contains(suffix))
 				continue;
 
 			float size;
@@ -675,13 +673,13 @@ public class PositionManager : MonoBehaviour {
 			go.pieceType = pt;
 			// A number label is drawn only for stacks of two or more, offset toward the owner's
 			// side.
-			if (num > 1) {
+			if (count > 1) {
 				float z = pieceColor == 0 ? -0.25f : 0.25f;
 				go.counter = Instantiate<GameObject> (PieceCounter);
-				go.counter.name += num;
+				go.counter.name += count;
 				go.counter.transform.position = go.go.transform.position + new Vector3 (-Mathf.Abs (z), 0.005f, z);
 				var st_counter = go.counter.GetComponent<SpriteText>();
-				st_counter.Text = num.ToString ();
+				st_counter.Text = count.ToString ();
 				st_counter.SetCharacterSize (0.3f);
 			}
 			Stand [pieceColor].Add (go);
