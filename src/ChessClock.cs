@@ -110,11 +110,11 @@ public class ChessClock : MonoBehaviour
         }
         else
         {
-            int mycolor = ColorTime(stm);
+            int seconds = ColorTime(stm);
             // The display is pushed only when the whole-second value changes.
-            if (preTime[stm] != mycolor)
+            if (preTime[stm] != seconds)
             {
-                preTime[stm] = mycolor;
+                preTime[stm] = seconds;
                 Native.SetClock(preTime[0], preTime[1], GlobalManager.GameSt == GlobalManager.State.STM ? 1 : 0,
                     GlobalManager.GameSt == GlobalManager.State.WAIT ? 1 : 0,
                                 preTime[0] <= redTime ? 1 : 0, preTime[1] <= redTime ? 1 : 0);
@@ -161,7 +161,7 @@ public class ChessClock : MonoBehaviour
     /// <summary>
     /// Seconds used since the last freeze. It throws outside STM/WAIT.
     /// </summary>
-    public static int UseTime(int t)
+    public static int UseTime(int color)
     {
         if (GlobalManager.GameSt != GlobalManager.State.STM &&
             GlobalManager.GameSt != GlobalManager.State.WAIT)
@@ -169,7 +169,7 @@ public class ChessClock : MonoBehaviour
             throw new System.Exception();
         }
 
-        return fixTime[t] - ColorTime(t);
+        return fixTime[color] - ColorTime(color);
     }
 
     /// <summary>
@@ -193,10 +193,10 @@ public class ChessClock : MonoBehaviour
         // A negative elapsed time resets our clock to the last shown value and logs the event.
         if (sec < 0 && color == 0)
         {
-            GameObject otherGameObject = GameObject.Find("LoggingSystem");
-	        if(otherGameObject != null)
+            GameObject loggingSystem = GameObject.Find("LoggingSystem");
+	        if(loggingSystem != null)
 	        {
-		        otherGameObject.GetComponent<MyLoggingSystem>().AddEvent("TimeIsInvalid");
+		        loggingSystem.GetComponent<MyLoggingSystem>().AddEvent("TimeIsInvalid");
 	        }
             fixTime[0] = totalTime[0] = preTime[0];
             bool isRunning = time[0].IsRunning;
