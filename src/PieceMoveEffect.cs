@@ -14,8 +14,8 @@ public class PieceMoveEffect : MonoBehaviour {
 		private const float timeMax = 1f;
 		private bool use;	// 使用中か.
 		private float time;
-		private float time2;	
-		private float time3;	
+		private float waitElapsed;	
+		private float pauseElapsed;	
 		private MeshRenderer mesh;
 		private Color defColor;
 		private float waitTime;
@@ -33,8 +33,8 @@ public class PieceMoveEffect : MonoBehaviour {
 			this.go = (GameObject)GameObject.Instantiate(go);
 			use = true;
 			time = 0;
-			time2 = 0;
-			time3 = 0;
+			waitElapsed = 0;
+			pauseElapsed = 0;
 			// Particle index no staggers starts by 0.05 s each, so index 7 waits 0.35 s.
 			waitTime = no * 0.05f;
 			mesh = this.go.GetComponent<MeshRenderer>();
@@ -75,17 +75,17 @@ public class PieceMoveEffect : MonoBehaviour {
 			if (!use)
 				return ( use );
 
-			if (time2 <= waitTime)
+			if (waitElapsed <= waitTime)
 			{
-				time2 += Time.deltaTime;
+				waitElapsed += Time.deltaTime;
 				return ( true );
 			}
 			float t = MyMath.Normalize( 0f, 1f, time );
-			// Once t reaches 0.17 the particle pauses until time3 exceeds 0.4 minus its wait, so
+			// Once t reaches 0.17 the particle pauses until pauseElapsed exceeds 0.4 minus its wait, so
 			// later particles pause less.
-			if( t >= 0.17f && time3 <= 0.4f - waitTime )
+			if( t >= 0.17f && pauseElapsed <= 0.4f - waitTime )
 			{
-				time3 += Time.deltaTime;
+				pauseElapsed += Time.deltaTime;
 				return true;
 			}
 			time += Time.deltaTime;
@@ -137,8 +137,7 @@ public class PieceMoveEffect : MonoBehaviour {
 		// Iterates backward so removal does not skip the next entry.
 		for (int i = effect.Count - 1; i >= 0; --i)
 		{
-			bool flag = effect[ i ].Update();
-			if (!flag)
+			if (!effect[ i ].Update())
 			{
 				effect.Remove( effect[ i ] );
 			}
@@ -148,12 +147,12 @@ public class PieceMoveEffect : MonoBehaviour {
 	protected void SetEffect(Vector3 startPos, Vector3 endPos)
 	{
 		float angle = Random.Range( Mathf.PI / 8, 7 * Mathf.PI / 8 );
-		float color_average = 0.1875f;
-		float color2_average = 0.25f;
-		float color3_average = 0.5f;
-		float r = Random.value * color_average;
-		float g = Random.value * color2_average;
-		float b = Random.value * color3_average;
+		float redMax = 0.1875f;
+		float greenMax = 0.25f;
+		float blueMax = 0.5f;
+		float r = Random.value * redMax;
+		float g = Random.value * greenMax;
+		float b = Random.value * blueMax;
 
 		float rv = r;
 		float gv = g;
@@ -164,36 +163,36 @@ public class PieceMoveEffect : MonoBehaviour {
 		g = -0.25f * rv + 1.25f * gv + -0.125f *bv;
 		b = -0.125f * rv + -0.25f * gv + 1.25f *bv;
 
-		int[] ary = new int[]
+		int[] mirror = new int[]
 		{
 			1, -1
 		};
 
-		int[] ary2 = new int[]
+		int[] order = new int[]
 		{
 			0, 1, 2, 3, 4, 5, 6, 7
 		};
 		// shuffle.
 		{
 			System.Random rng = new System.Random();
-			int n = ary2.Length;
+			int n = order.Length;
 			while (n > 1) {
 				n--;
 				int k = rng.Next(n + 1);
-				int value = ary2[k];
-				ary2[k] = ary2[n];
-				ary2[n] = value;
+				int value = order[k];
+				order[k] = order[n];
+				order[n] = value;
 			}
 		}
-		// Two rings of eight particles, the second rotated by a quarter turn and mirrored by ary.
-		for (int ii = 0; ii < 2; ++ii)
+		// Two rings of eight particles, the second rotated by a quarter turn and mirrored.
+		for (int ring = 0; ring < 2; ++ring)
 		{
 			Color col = new Color( r, g, b, 0.5f );
 			for (int i = 0; i < 8; ++i)
 			{
 				EffectOne effectTmp = new EffectOne();
-				float angleTmp = 2 * Mathf.PI * ary2[ i ] / 8;
-				effectTmp.SetMove( startPos, angleTmp * ary[ ii ], angle, endPos, go, col, i );
+				float angleTmp = 2 * Mathf.PI * order[ i ] / 8;
+				effectTmp.SetMove( startPos, angleTmp * mirror[ ring ], angle, endPos, go, col, i );
 				effect.Add( effectTmp );
 			}
 			angle += Mathf.PI / 2;
@@ -206,16 +205,16 @@ public class PieceMoveEffect : MonoBehaviour {
 			case 0:
 				// Two channels are reflected about their maxima, giving the second ring a
 				// contrasting colour.
-				r = color_average - rv;
-				g = color2_average - gv;
+				r = redMax - rv;
+				g = greenMax - gv;
 				break;
 			case 1:
-				g = color2_average - gv;
-				b = color3_average - bv;
+				g = greenMax - gv;
+				b = blueMax - bv;
 				break;
 			case 2:
-				b = color3_average - bv;
-				r = color_average - rv;
+				b = blueMax - bv;
+				r = redMax - rv;
 				break;
 			default:
 				break;
