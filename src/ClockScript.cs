@@ -66,16 +66,16 @@ public class Clock : MonoBehaviour
 
     void UpdateClock(int[] t, int[] player, int[] special)
     {
-        int _t = t[id];
+        int seconds = t[id];
         int playerTurn = player[id];
         // Display state: bit 0 is whose turn it is and bit 1 is low time. That gives 0/1 for white
         // dim or bright and 2/3 for red dim or bright.
-        int playerTurnFix = playerTurn + special[id] * 2;
+        int displayState = playerTurn + special[id] * 2;
 
-        spriteText.Text = TimeToClockString(_t);
+        spriteText.Text = TimeToClockString(seconds);
 
         Color color;
-        switch (playerTurnFix)
+        switch (displayState)
         {
             case 0:
                 color = new Color(1, 1, 1, 0.35f);
