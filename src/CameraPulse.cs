@@ -17,8 +17,8 @@ public class CameraPulse : MonoBehaviour
         time = time + Time.deltaTime;
         // The seed changes every 0.05 s, so the shake holds each offset for that long and repeats
         // the same path on every run.
-        int rand = (int)(time / 0.05f);
-        rand = new System.Random(rand).Next();
+        int seed = (int)(time / 0.05f);
+        int rand = new System.Random(seed).Next();
         Camera.mainCamera.transform.position = pos + new Vector3(0.05f * Mathf.Sin(rand), 0, 0.15f * Mathf.Cos(rand));
     }
 
