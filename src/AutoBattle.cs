@@ -63,10 +63,9 @@ public class AutoBattle : MonoBehaviour {
     }
 
 	void SwitchMode () {
-		bool trigger = true;
 		// Stops any running loop first, so that at most one runs.
 		StopCoroutine("AutoInput");
-		isActive ^= trigger;
+		isActive = !isActive;
 		SetStateName ();
 		if(isActive) {
 			StartCoroutine("AutoInput");
