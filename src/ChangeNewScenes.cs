@@ -4,7 +4,7 @@ public class ChangeNewScenes : MonoBehaviour
 {
     public GameObject UtilityBlack;
 
-    private const string prefabPass = "Prefabs/Stage/";
+    private const string prefabPath = "Prefabs/Stage/";
     [SerializeField]
     private string[] BgName;
     GameObject scene;
@@ -59,7 +59,7 @@ public class ChangeNewScenes : MonoBehaviour
         {
             Destroy(scene);
         }
-        scene = (GameObject)Instantiate(Resources.Load(prefabPass + BgName[lastIndex]));
+        scene = (GameObject)Instantiate(Resources.Load(prefabPath + BgName[lastIndex]));
         // Frees the destroyed stage's assets. The timer is then reset so the next rotation counts
         // from this point.
         Resources.UnloadUnusedAssets();
