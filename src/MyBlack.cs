@@ -133,7 +133,7 @@ public class  MyBlack : SingletonMonoBehaviour<MyBlack>
 		int file = fugou / 10 - 1;
 		int rank = fugou % 10 - 1;
 
-		return FugouToVector3( ( float )file, ( float )rank );
+		return FugouToVector3( file, rank );
 	}
 
 	private Vector3 FugouToVector3( float file, float rank )
