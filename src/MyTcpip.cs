@@ -30,7 +30,7 @@ public class MyTcpip : MonoBehaviour
     private static string lastSendMessage;
     private static float lastPingTime;
     private static int pingPongCounter = 0;
-    private static int pingPongCounter2 = 0;
+    private static int disconnectLossCounter = 0;
     /// <summary>
     /// Receive buffer; a single line longer than this fills it and a read with zero length is
     /// requested.
@@ -58,7 +58,7 @@ public class MyTcpip : MonoBehaviour
     void Start()
     {
         pingPongCounter = 0;
-        pingPongCounter2 = 0;
+        disconnectLossCounter = 0;
     }
     void Update()
     {
@@ -69,7 +69,7 @@ public class MyTcpip : MonoBehaviour
         if (lastPingTime >= 10.0f && gameMode || lastPingTime >= 100.0f)
         {
             pingPongCounter++;
-            pingPongCounter2++;
+            disconnectLossCounter++;
             lastPingTime = 0.0f;
             // Two ping intervals with no received line drop the socket, so the next Send
             // reconnects.
@@ -79,17 +79,17 @@ public class MyTcpip : MonoBehaviour
             }
             // Every fifth silent interval in a game shows a network error; after 18 the game is
             // ended as a disconnect loss.
-            if (pingPongCounter2 % 5 == 0 && gameMode)
+            if (disconnectLossCounter % 5 == 0 && gameMode)
             {
                 Native.NetworkError();
             }
-            if (pingPongCounter2 >= 18)
+            if (disconnectLossCounter >= 18)
             {
                 if (gameMode)
                 {
                     GlobalManager.Finish("DISCONNECT LOSE");
                 }
-                pingPongCounter2 = 0;
+                disconnectLossCounter = 0;
             }
             Send("PING");
         }
@@ -329,8 +329,7 @@ public class MyTcpip : MonoBehaviour
                                 if (arg.Length >= 2)
                                 {
                                     string[] friends = arg[1].Split(',');
-                                    int num = friends.Length;
-                                    FriendManager.loginFriendNum = num;
+                                    FriendManager.loginFriendNum = friends.Length;
                                 }
                                 else
                                 {
@@ -394,10 +393,10 @@ public class MyTcpip : MonoBehaviour
                 throw new IOException();
             }
             bytesRead += read;
-            ValidByte();
+            EnqueueLines();
             // Any data received clears the connect-failure flag.
             CommnicationDisturbance[0] = false;
-            // Reading resumes after the bytes kept by ValidByte.
+            // Reading resumes after the bytes kept by EnqueueLines.
             stream.BeginRead(buff, bytesRead, (buff.Length - bytesRead), new AsyncCallback(DoRead), null);
         }
         catch (Exception)
@@ -486,27 +485,27 @@ public class MyTcpip : MonoBehaviour
     {
         if (randomString == null)
         {
-            string temp = string.Empty;
+            string letters = string.Empty;
             for (int i = 0; i < 20; i++)
             {
-                temp += ((char)UnityEngine.Random.Range(65, 90)).ToString();
+                letters += ((char)UnityEngine.Random.Range(65, 90)).ToString();
             }
-            randomString = temp;
+            randomString = letters;
         }
         string name = string.IsNullOrEmpty(Native.MyName()) ? "guest" : Native.MyName();
         string token = string.IsNullOrEmpty(Native.MyToken()) ? "guest" :  Native.MyToken();
         string addInfo = string.Format("os:{0}|ve:{1}|ud:{2}|sp:{3}|{4}",
                                         Native.MyTerminal(), "2.5.4", Native.MyUdid(), Native.GetAuSmartPassId(), Log.GetLogData());
         // Guests log in with NEWS, which also carries version; named users use NEWSEX without it.
-        string url = name == "guest" ? "NEWS" : "NEWSEX";
-        if (url == "NEWS")
+        string command = name == "guest" ? "NEWS" : "NEWSEX";
+        if (command == "NEWS")
         {
-            Send(string.Format("{0} {1} {2} {3} {4} {5}", url, randomString, version,
+            Send(string.Format("{0} {1} {2} {3} {4} {5}", command, randomString, version,
                                         name, token, addInfo));
         }
         else
         {
-            Send(string.Format("{0} {1} {2} {3} {4}", url, randomString,
+            Send(string.Format("{0} {1} {2} {3} {4}", command, randomString,
                                         name, token, addInfo));
         }
     }
@@ -519,7 +518,7 @@ public class MyTcpip : MonoBehaviour
     }
 
     // messages にデータを書き込み
-    private static void ValidByte()
+    private static void EnqueueLines()
     {
         int writtenByte = 0; // 読み込み済みの byte 数
         for (int b = 0; b < bytesRead; ++b)
@@ -528,14 +527,14 @@ public class MyTcpip : MonoBehaviour
             {
                 // Copies the bytes before the newline; e.g. "PONG\nAB" yields "PONG" and leaves
                 // "AB" moved to the front with bytesRead 2.
-                byte[] temp = new MemoryStream(buff, writtenByte, (b - writtenByte)).ToArray();
-                string tmpStr = System.Text.Encoding.UTF8.GetString(temp);
+                byte[] lineBytes = new MemoryStream(buff, writtenByte, (b - writtenByte)).ToArray();
+                string line = System.Text.Encoding.UTF8.GetString(lineBytes);
 
                 // Any complete line counts as a sign of life and resets both ping counters.
-                pingPongCounter = pingPongCounter2 = 0;
+                pingPongCounter = disconnectLossCounter = 0;
                 lock (messages)
                 {
-                    messages.Enqueue(tmpStr);
+                    messages.Enqueue(line);
                 }
                 writtenByte = b + delimiter.Length;
             }
