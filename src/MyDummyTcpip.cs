@@ -101,14 +101,14 @@ public class MyDummyTcpip
 		gamePly += 2;
 
 		// 送る文字列
-		XmlDocument xml = new XmlDocument();
-		XmlElement root = xml.CreateElement("root");
-		XmlElement status = xml.CreateElement("status");
-		XmlElement ply = xml.CreateElement("ply");
-		XmlElement id = xml.CreateElement("id");
-		XmlElement moves_list = xml.CreateElement("moves_list");
-		XmlElement prev_move = xml.CreateElement("prev_move");
-		XmlElement time_left = xml.CreateElement("time_left");
+		XmlDocument reply = new XmlDocument();
+		XmlElement root = reply.CreateElement("root");
+		XmlElement status = reply.CreateElement("status");
+		XmlElement ply = reply.CreateElement("ply");
+		XmlElement id = reply.CreateElement("id");
+		XmlElement moves_list = reply.CreateElement("moves_list");
+		XmlElement prev_move = reply.CreateElement("prev_move");
+		XmlElement time_left = reply.CreateElement("time_left");
 
 		status.InnerText = "ok";
 		ply.InnerText = gamePly + string.Empty;
@@ -127,9 +127,9 @@ public class MyDummyTcpip
 		root.AppendChild(moves_list);
 		root.AppendChild(prev_move);
 		root.AppendChild(time_left);
-		xml.AppendChild(root);
+		reply.AppendChild(root);
 
-		serverMessage.Enqueue(xml.OuterXml);
+		serverMessage.Enqueue(reply.OuterXml);
 	}
 
 	static void Toryo(bool me)
@@ -154,12 +154,12 @@ public class MyDummyTcpip
 			if (Native.MyName() == "guest")
 			{
 				int win = PracticeShogiData.GetPlayerWin();
-				int lose = PracticeShogiData.GetWin();
+				int ponaLoss = PracticeShogiData.GetWin();
 				string title = string.Empty;
 				string text = string.Empty;
 
 				// Only the listed win counts produce a message. Any other count falls to the inner
-				// switch, which sets text only when lose is 1.
+				// switch, which sets text only when ponaLoss is 1.
 				switch (win)
 				{
 					case 3:
@@ -168,7 +168,7 @@ public class MyDummyTcpip
 					case 30:
 					case 40:
 						title = "勝利！";
-						if (win == lose)
+						if (win == ponaLoss)
 							text = string.Format("{0}に{1}勝したあなたは、将棋ウォーズ{2}以上でしょう。[対局開始]から色々な方と対局してみましょう！", ponaData, win, PracticeShogiData.GetPlayerDanName());
 						else
 							text = string.Format("{0}達に{1}勝したあなたは、将棋ウォーズ{2}以上でしょう。[対局開始]から色々な方と対局してみましょう！", ponaData, win, PracticeShogiData.GetPlayerDanName());
@@ -179,7 +179,7 @@ public class MyDummyTcpip
 					case 80:
 					case 90:
 						title = "勝利！";
-						if (win == lose)
+						if (win == ponaLoss)
 							text = string.Format("{0}に{1}勝したあなたは、将棋ウォーズ{2}以上です。[対局開始]から色々な方と対局してみてはいかがでしょうか。", ponaData, win, PracticeShogiData.GetPlayerDanName());
 						else
 							text = string.Format("{0}達に{1}勝したあなたは、将棋ウォーズ{2}以上です。[対局開始]から色々な方と対局してみてはいかがでしょうか。", ponaData, win, PracticeShogiData.GetPlayerDanName());
@@ -195,13 +195,13 @@ public class MyDummyTcpip
 					case 900:
 					case 1000:
 						title = "勝利！";
-						if (win == lose)
+						if (win == ponaLoss)
 							text = string.Format("{0}に{1}勝とは…。見事じゃ。", ponaData, win);
 						else
 							text = string.Format("{0}達に{1}勝とは…。見事じゃ。", ponaData, win);
 						break;
 					default:
-						switch (lose)
+						switch (ponaLoss)
 						{
 							case 1:
 								title = "おみごと！";
