@@ -18,26 +18,26 @@ public static class PracticeShogiData
         public GameData(string name) : this(name, string.Empty) { }
 
         /// <summary>
-        /// s1 holds space-separated UserData records. A name containing a space or comma would
-        /// split wrongly, and a name repeated in s1 throws on Add.
+        /// records holds space-separated UserData records. A name containing a space or comma would
+        /// split wrongly, and a name repeated in records throws on Add.
         /// </summary>
-        public GameData(string s0, string s1)
+        public GameData(string owner, string records)
         {
             users = new Dictionary<string, UserData>();
 
-            userName = s0;
+            userName = owner;
 
-            if (string.IsNullOrEmpty(s1))
+            if (string.IsNullOrEmpty(records))
             {
                 return;
             }
 
-            string[] strs1 = s1.Split(' ');
-            foreach (string s2 in strs1)
+            string[] recordList = records.Split(' ');
+            foreach (string record in recordList)
             {
-                string[] strs2 = s2.Split(',');
-                string name = strs2[0];
-                users.Add(name, new UserData(s2));
+                string[] fields = record.Split(',');
+                string name = fields[0];
+                users.Add(name, new UserData(record));
             }
         }
 
@@ -123,15 +123,15 @@ public static class PracticeShogiData
 
         public int GetPlayerCount()
         {
-            int num = 0;
+            int count = 0;
             foreach (KeyValuePair<string, UserData> kv in users)
             {
                 if (!kv.Value.isBot)
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
 
         public class UserData
@@ -151,16 +151,16 @@ public static class PracticeShogiData
             /// </summary>
             public UserData(string data)
             {
-                string[] strs = data.Split(',');
+                string[] fields = data.Split(',');
 
-                name = strs[0];
-                rating = float.Parse(strs[1], CultureInfo.InvariantCulture);
-                win = int.Parse(strs[2]);
-                winStreak = int.Parse(strs[3]);
-                maxWinStreak = int.Parse(strs[4]);
-                loss = int.Parse(strs[5]);
-                dan = int.Parse(strs[6]);
-                isBot = bool.Parse(strs[7]);
+                name = fields[0];
+                rating = float.Parse(fields[1], CultureInfo.InvariantCulture);
+                win = int.Parse(fields[2]);
+                winStreak = int.Parse(fields[3]);
+                maxWinStreak = int.Parse(fields[4]);
+                loss = int.Parse(fields[5]);
+                dan = int.Parse(fields[6]);
+                isBot = bool.Parse(fields[7]);
             }
 
             public string name { get; private set; }
@@ -433,7 +433,7 @@ public static class PracticeShogiData
 
     static Dictionary<string, GameData> games = null;
     /// <summary>
-    /// Each entry is expected to look like "name:records". An entry without ':' throws on strs2[1].
+    /// Each entry is expected to look like "name:records". An entry without ':' throws on parts[1].
     /// </summary>
     static void Init()
     {
@@ -446,11 +446,11 @@ public static class PracticeShogiData
             return;
         }
 
-        string[] strs = loadData.Split('|');
-        foreach (string str in strs)
+        string[] accounts = loadData.Split('|');
+        foreach (string account in accounts)
         {
-            string[] strs2 = str.Split(':');
-            games.Add(strs2[0], new GameData(strs2[0], strs2[1]));
+            string[] parts = account.Split(':');
+            games.Add(parts[0], new GameData(parts[0], parts[1]));
         }
     }
 
