@@ -105,9 +105,8 @@ public class Setting : MonoBehaviour
     /// </summary>
     void SetFriend()
     {
-        bool delta = true;
         Log.IncData(Log.Name.ChangeFriendMode);
-        friendMode ^= delta;
+        friendMode ^= true;
 
         if (friendMode)
         {
