@@ -5,14 +5,14 @@ public class PracticeExplantion : MonoBehaviour {
     [SerializeField] private float Speed = 3f;	//移動速度
     [SerializeField] private float Range = 1.8f;    //移動端からの距離
 
-    private Vector3 pos1;
+    private Vector3 startPosition;
     private bool isActive;
     private MeshRenderer meshRenderer;
 
     // Use this for initialization
     void Start()
     {
-        pos1 = transform.position;
+        startPosition = transform.position;
         meshRenderer = gameObject.GetComponent<MeshRenderer>();
         isActive = false;
     }
@@ -36,6 +36,6 @@ public class PracticeExplantion : MonoBehaviour {
             return;
         }
         //上下に移動する
-        transform.position = pos1 + new Vector3(0, 0, Mathf.Sin(Speed * Time.time)) * Range;
+        transform.position = startPosition + new Vector3(0, 0, Mathf.Sin(Speed * Time.time)) * Range;
     }
 }

@@ -152,8 +152,8 @@ public class PracticeSetting : MonoBehaviour
                 break;
         }
 
-        GameObject otherGameObject = GameObject.Find("LoggingSystem");
-        otherGameObject.GetComponent<MyLoggingSystem>().AddEvent("Practice" + GetLevel());
+        GameObject loggingSystem = GameObject.Find("LoggingSystem");
+        loggingSystem.GetComponent<MyLoggingSystem>().AddEvent("Practice" + GetLevel());
 
         Application.LoadLevel("PracticeShogi");
     }
