@@ -24,20 +24,20 @@ public class LoginNum : MonoBehaviour {
 
     private void UpdateLoginNum()
     {
-        string tmpText = string.Empty;
+        string text = string.Empty;
         // When the count is zero or less every label is cleared; the friend part appears only
         // alongside a positive player count.
         if (NewsData.loginNum > 0)
         {
-            tmpText = "現在の入場者数:" + NewsData.loginNum + "人";
+            text = "現在の入場者数:" + NewsData.loginNum + "人";
             if (FriendManager.loginFriendNum != 0)
             {
-                tmpText += "(友達" + FriendManager.loginFriendNum + "人)";
+                text += "(友達" + FriendManager.loginFriendNum + "人)";
             }
         }
         foreach (UILabel ul in uls)
         {
-            ul.text = tmpText;
+            ul.text = text;
         }
     }
 }

@@ -19,19 +19,19 @@ public static class NewsData {
 
         if (s != message){
             message = s;    //同じであれば通知しない。
-            string[] splitStr = message.Split(new char[]{'\t'});
+            string[] fields = message.Split(new char[]{'\t'});
             
-            loginNum = int.Parse(splitStr[0]);
+            loginNum = int.Parse(fields[0]);
 
-            if (splitStr[1] != "-") {
-                conventionName = splitStr[1];
+            if (fields[1] != "-") {
+                conventionName = fields[1];
             } else {
                 conventionName = string.Empty;
             }
 
             newsText = new List<string>();
-            for (int i = 4; i < splitStr.Length; i++) {// 0=login-num 1=convention 2,3=KISHINPU
-                newsText.Add(splitStr[i]);
+            for (int i = 4; i < fields.Length; i++) {// 0=login-num 1=convention 2,3=KISHINPU
+                newsText.Add(fields[i]);
             }
             newsMax = newsText.Count;
 
