@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System.Security.Cryptography;
 
 public class TotalGameNum : MonoBehaviour
 {
@@ -39,20 +38,20 @@ public class TotalGameNum : MonoBehaviour
         }
         else
         {
-            int nextNum = baseNum + oldAddNum;
-            int nextTotalGameNum = num - nextNum;
+            int shownNum = baseNum + oldAddNum;
+            int gap = num - shownNum;
             adjustTime = (Utility.GetNowUnixTime() - setTime) / 1000f;
             if (adjustTime != 0)
             {
                 // E.g. 30 games short after 10 seconds adds 3 per second until adjustTimeCount
                 // runs out.
-                sp += nextTotalGameNum / adjustTime;
+                sp += gap / adjustTime;
                 adjustTimeCount = adjustTime;
                 adjust = true;
             }
             // Negative speed is clamped so the counter never goes backwards.
             if (sp < 0) sp = 0;
-            baseNum = nextNum;
+            baseNum = shownNum;
         }
         setTime = Utility.GetNowUnixTime();
         addNum = 0f;
