@@ -106,7 +106,7 @@ public class Setting : MonoBehaviour
     void SetFriend()
     {
         Log.IncData(Log.Name.ChangeFriendMode);
-        friendMode ^= true;
+        friendMode = !friendMode;
 
         if (friendMode)
         {
