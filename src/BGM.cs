@@ -84,7 +84,7 @@ public class BGM : Sound
 	static private List playingBGMNo = List.Max;
 
 
-	static GameObject		oldBGMObject	= null;
+	static GameObject		bgmObject	= null;
 
 	static float crossFadeTime = 2f;
 
@@ -117,9 +117,9 @@ public class BGM : Sound
 			// The old track fades out over the same time the new one fades in, which gives the
 			// cross-fade.
 			FadeOut(crossFadeTime);
-			oldBGMObject	= PlayBGM(data[(int)no], BGMRootPath, crossFadeTime);
+			bgmObject	= PlayBGM(data[(int)no], BGMRootPath, crossFadeTime);
 			// If PlayBGM returned null this throws, and playingBGMNo is then left at Max.
-			oldBGMObject.name	= data[(int)no].fileName;
+			bgmObject.name	= data[(int)no].fileName;
 			playingBGMNo	= no;
 		}
 	}
@@ -132,16 +132,16 @@ public class BGM : Sound
 
 	static public void SetVolume(float volume, float time)
 	{
-		if(oldBGMObject != null)
+		if(bgmObject != null)
 		{
 			// With time 0 the volume is set at once; the Fade that follows then sees start equal
 			// to target and does nothing.
 			if(time == 0)
 			{
-				oldBGMObject.SendMessage("SetVolume", volume.ToString());
+				bgmObject.SendMessage("SetVolume", volume.ToString());
 			}
 
-			oldBGMObject.SendMessage("Fade", new string[]{time.ToString(), volume.ToString()});
+			bgmObject.SendMessage("Fade", new string[]{time.ToString(), volume.ToString()});
 		}
 
 	}
@@ -170,21 +170,21 @@ public class BGM : Sound
 
 	static public void Play()
 	{
-		if(oldBGMObject == null)
+		if(bgmObject == null)
 		{
 			return;
 		}
-		SoundController	bgmController	= oldBGMObject.GetComponent<SoundController>();
+		SoundController	bgmController	= bgmObject.GetComponent<SoundController>();
 		bgmController.Play();
 	}
 
 	static public void Pause()
 	{
-		if(oldBGMObject == null)
+		if(bgmObject == null)
 		{
 			return;
 		}
-		SoundController	bgmController	= oldBGMObject.GetComponent<SoundController>();
+		SoundController	bgmController	= bgmObject.GetComponent<SoundController>();
 		bgmController.Pause();
 	}
 
@@ -194,46 +194,46 @@ public class BGM : Sound
 		// was stopped.
 		playingBGMNo	= List.Max;
 
-		if(oldBGMObject == null)
+		if(bgmObject == null)
 		{
 			return;
 		}
-		SoundController	bgmController	= oldBGMObject.GetComponent<SoundController>();
+		SoundController	bgmController	= bgmObject.GetComponent<SoundController>();
 		bgmController.Stop();
 	}
 
 	static public bool IsPlaying()
 	{
-		if(oldBGMObject == null)
+		if(bgmObject == null)
 		{
 			return false;
 		}
-		SoundController	bgmController	= oldBGMObject.GetComponent<SoundController>();
+		SoundController	bgmController	= bgmObject.GetComponent<SoundController>();
 		return bgmController.IsPlaying();
 	}
 
 	static public void FadeOut(float time)
 	{
 		playingBGMNo	= List.Max;
-		if(oldBGMObject == null)
+		if(bgmObject == null)
 		{
 			return;
 		}
 		SetVolume(0, time);
 		// The object stays alive for the fade and is destroyed once it ends; the reference is
 		// dropped at once so a new track can take its place.
-		Destroy(oldBGMObject, time);
-		oldBGMObject	= null;
+		Destroy(bgmObject, time);
+		bgmObject	= null;
 		Resources.UnloadUnusedAssets();
 	}
 
 	static public float GetVolume()
 	{
-		if(oldBGMObject == null)
+		if(bgmObject == null)
 		{
 			return 0;
 		}
-		return oldBGMObject.GetComponent<AudioSource>().volume;
+		return bgmObject.GetComponent<AudioSource>().volume;
 	}
 
 	static public float GetVolume(List no)
@@ -248,7 +248,7 @@ public class BGM : Sound
 
 	static public string PlayingName()
 	{
-		return (oldBGMObject == null) ? string.Empty : oldBGMObject.name;
+		return (bgmObject == null) ? string.Empty : bgmObject.name;
 	}
 
 }
