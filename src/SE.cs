@@ -97,8 +97,8 @@ public class SE : Sound
 		Sound.SoundData data = SEData[(int)no];
 		try
 		{
-			AudioClip	ac	= Resources.Load(SERootPath + data.fileName) as AudioClip;
-			return PlayClipAtPoint(ac, Vector3.zero, volume, pitch);
+			AudioClip	clip	= Resources.Load(SERootPath + data.fileName) as AudioClip;
+			return PlayClipAtPoint(clip, Vector3.zero, volume, pitch);
 		}
 		catch(System.Exception)
 		{
@@ -111,13 +111,13 @@ public class SE : Sound
 	{
 		GameObject	obj	= new GameObject(clip.name);
 		obj.transform.position = position;
-        AudioSource aSource = (AudioSource)obj.AddComponent("AudioSource");
-		aSource.clip = clip;
-		aSource.volume = volume;
-		aSource.pitch = pitch;
-		aSource.Play ();
+        AudioSource source = (AudioSource)obj.AddComponent("AudioSource");
+		source.clip = clip;
+		source.volume = volume;
+		source.pitch = pitch;
+		source.Play ();
 		// The object is destroyed once the clip has played at this pitch.
 		Destroy(obj, clip.length / pitch);
-		return aSource;
+		return source;
 	}
 }
