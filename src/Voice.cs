@@ -82,21 +82,21 @@ public class Voice : Sound
 		protected override void Init(string fileName, bool loop, float volume)
 		{
 			string	path	= string.Empty;
-			// Bounds 1, 9, 12 and 33 match the section ends in List; for example, entry 9
-			// ("start") falls in the start folder.
-			if(no < 1)
+			// The bounds are the section ends in List; for example, entry 9 ("start") falls in the
+			// start folder.
+			if(no < (int)List.SystemEnd)
 			{
 				path = systemPath;
 			}
-			else if(no < 9)
+			else if(no < (int)List.ServerEnd)
 			{
 				path = serverPath;
 			}
-			else if(no < 12)
+			else if(no < (int)List.StartEnd)
 			{
 				path = startPath;
 			}
-			else if(no < 33)
+			else if(no < (int)List.DownLoadEnd)
 			{
 				path = downloadPath;
 			}
@@ -191,7 +191,7 @@ public class Voice : Sound
 	{
 		// Sections up to and including the start section come from bundled prefabs; the rest are
 		// downloaded.
-		if((int)no <= (int)List.DownLoadStart)
+		if(no <= List.DownLoadStart)
 		{
 			// Plefabから再生
 			Play(voiceData[(int)no]);
@@ -231,24 +231,24 @@ public class Voice : Sound
 
 
 	// AudioClip
-	static public void PlayOneShot(AudioClip ac)
+	static public void PlayOneShot(AudioClip clip)
 	{
-		PlayOneShot(ac, 1f);
+		PlayOneShot(clip, 1f);
 	}
 
-	static public void PlayOneShot(AudioClip ac, float volume)
+	static public void PlayOneShot(AudioClip clip, float volume)
 	{
 		// 他のボイスを止める
 		StopVoice();
 
 		// ボイスを再生
-		voiceObject	= Sound.PlayOneShot(ac, volume);
+		voiceObject	= Sound.PlayOneShot(clip, volume);
 	}
 
 	static void StopVoice()
 	{
 		// Only one voice object is tracked; an inactive one is neither destroyed nor cleared here.
-		if(voiceObject != null && voiceObject.active == true)
+		if(voiceObject != null && voiceObject.active)
 		{
 			// 前回のボイスを止める
 			Destroy(voiceObject);
