@@ -36,8 +36,8 @@ public class SoundController : MonoBehaviour {
 			if(time < fadeTime)
 			{
 				// Linear ramp; for example, start 0, target 0.5, 1s into a 2s fade gives 0.25.
-				float parcent = time / fadeTime;
-				float volume = startVolume * (1f - parcent) + targetVolume * parcent;
+				float rate = time / fadeTime;
+				float volume = startVolume * (1f - rate) + targetVolume * rate;
 				audioSource.volume = volume;
 			}
 			else

@@ -198,35 +198,35 @@ public class SoundDebug : MonoBehaviour
 
 		if(Input.GetMouseButtonUp(0))
 		{
-			int			rnd;
+			int			index;
 			switch(debugMode)
 			{
 			case Mode.All:
-				rnd = Random.Range(0, eventlist.Length);
+				index = Random.Range(0, eventlist.Length);
 				break;
 			case Mode.Kakoi:
 				// These fixed ranges match the section sizes in eventlist: 32 kakoi, 22 tesuji, 78
 				// senpou, then special from 132 to the end.
-				rnd = Random.Range(0, 32);
+				index = Random.Range(0, 32);
 				break;
 			case Mode.Tesuji:
-				rnd = Random.Range(32, 54);
+				index = Random.Range(32, 54);
 				break;
 			case Mode.Senpou:
-				rnd = Random.Range(54, 132);
+				index = Random.Range(54, 132);
 				break;
 			case Mode.Special:
-				rnd = Random.Range(132, eventlist.Length);
+				index = Random.Range(132, eventlist.Length);
 				break;
 			case Mode.AddOne:
 			default:
 				// Counts up through the list and starts again after its end.
-				rnd = number++ % eventlist.Length;
+				index = number++ % eventlist.Length;
 				break;
 			}
 
-			string data = eventlist[rnd];
-			MyWWW.MoveEffect(data);
+			string eventName = eventlist[index];
+			MyWWW.MoveEffect(eventName);
 		}
 	}
 }
