@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class SoundManager : MonoBehaviour
 {
-	private bool	isInit1;
-	private float	isInit2	= -1;
+	private bool	startVoicePlayed;
+	private float	startVoiceTime	= -1;
 
 	// Use this for initialization
 	void Start () {
@@ -23,18 +23,18 @@ public class SoundManager : MonoBehaviour
 		{
 			// The start voice plays once, 3s after the scene starts, and the follow-up voice plays
 			// 1s later.
-			if(!isInit1 && Time.time > 3f)
+			if(!startVoicePlayed && Time.time > 3f)
 			{
 				Voice.Play((color == 0) ? Voice.List.Start_sente : Voice.List.Start_gote);
-				isInit1		= true;
-				isInit2		= Time.time;
+				startVoicePlayed	= true;
+				startVoiceTime		= Time.time;
 			}
-			else if(isInit2 != -1 && Time.time - isInit2 >= 1.0f)
+			else if(startVoiceTime != -1 && Time.time - startVoiceTime >= 1.0f)
 			{
 				// ServerEnd is the end marker of the server section, but it takes the value of
 				// Start_start in the enum.
 				Voice.Play(Voice.List.ServerEnd);
-				isInit2		= -1;
+				startVoiceTime		= -1;
 			}
 		}
 
