@@ -149,7 +149,7 @@ public static class Utility  {
         StringBuilder result = new StringBuilder();
         
         for(int i = 0, max = bytes.Length; i < max; i++) {
-            result.Append((int)bytes[i]);
+            result.Append(bytes[i]);
             if(i != max - 1) {
                 result.Append(' ');
             }
@@ -207,7 +207,7 @@ public static class Utility  {
         screenPos.x = (screenPos.x - ChangeCameraSize.widthMargin) / ChangeCameraSize.gameViewWidth;
         screenPos.y = (screenPos.y - ChangeCameraSize.heightMargin) / ChangeCameraSize.gameViewHeight;
         v = screenPos;
-        return screenPos.x > 1  ||  screenPos.x < 0  ||  screenPos.y < 0 || screenPos.y > 1 ? false : true;
+        return !(screenPos.x > 1  ||  screenPos.x < 0  ||  screenPos.y < 0 || screenPos.y > 1);
     }
 
     public static int SimpleSha(string msg){
@@ -250,8 +250,7 @@ public static class Utility  {
     }
 
     public static Material CreateMaterial(){
-        Material mate = new Material(Shader.Find("Unlit/Transparent"));
-        return mate;
+        return new Material(Shader.Find("Unlit/Transparent"));
     }
 
     public static string GetHashedUdid() {
@@ -302,16 +301,14 @@ public static class Utility  {
                  (Screen.height - y)/Screen.height);
     }
     
-    public static bool GetMouseButtonDown(int num = 0){
+    public static bool GetMouseButtonDown(int button = 0){
     
-        bool retBool = Input.GetMouseButtonDown(num);
-        return retBool;
+        return Input.GetMouseButtonDown(button);
     }
     
     
     public static bool GetPressButton(){
         
-        bool retBool = Input.GetMouseButton(0);
-        return retBool;
+        return Input.GetMouseButton(0);
     }
 }
