@@ -24,7 +24,7 @@ public class FPSChecker : MonoBehaviour {
 		// Frames are averaged over a window of at least one second, e.g. 45 frames in 1.5 s gives
 		// 30 fps.
 		if ( time >= this.interval ){
-			this.fps = (float)this.count / time;
+			this.fps = this.count / time;
 			
 			// Passing true forces a collection before measuring, and the result is in thousands of
 			// bytes.
