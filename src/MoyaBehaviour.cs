@@ -7,15 +7,15 @@ public class MoyaBehaviour : MonoBehaviour {
 
     void Start () {
         //位置、大きさ、速さ、透明度をランダムで設定
-        int startPos = UnityEngine.Random.Range(-6, -10);
+        int posX = UnityEngine.Random.Range(-6, -10);
         float posY = 0.01f;
-        int range = UnityEngine.Random.Range(-1, 5);
-        gameObject.transform.position = new Vector3(startPos, posY, range); //スポーン地点
+        int posZ = UnityEngine.Random.Range(-1, 5);
+        gameObject.transform.position = new Vector3(posX, posY, posZ); //スポーン地点
 
         float colorRate = UnityEngine.Random.Range(0.5f, 1.0f); //色薄
         // Scale and speed both shrink with colorRate, so fainter haze is also smaller and slower.
-        float scaleLate = UnityEngine.Random.Range(0.625f, 0.8f) * 0.125f * colorRate;
-        gameObject.transform.localScale *= scaleLate;
+        float scaleRate = UnityEngine.Random.Range(0.625f, 0.8f) * 0.125f * colorRate;
+        gameObject.transform.localScale *= scaleRate;
         speed = UnityEngine.Random.Range(2.0f, 3.0f) * colorRate;
 	}
     //カメラの撮影外に出たら勝手に消滅
