@@ -1,7 +1,7 @@
 using UnityEngine;
 
 public class CollectionTest: MonoBehaviour {
-	int num = 0;
+	int index = 0;
 
 	void Start() {
 	}
@@ -11,10 +11,10 @@ public class CollectionTest: MonoBehaviour {
 	void OnGUI () {
 		if (GUI.Button (new Rect (0, 0, 200, 200), "collection")) {
 			// Each press logs and plays the next entry, starting again after the last.
-			string str = SoundDebug.eventlist [num % SoundDebug.eventlist.Length];
-			print (str);
-			MyWWW.MoveEffect (str);
-			num++;
+			string eventName = SoundDebug.eventlist [index % SoundDebug.eventlist.Length];
+			print (eventName);
+			MyWWW.MoveEffect (eventName);
+			index++;
 		}
 	}
 }

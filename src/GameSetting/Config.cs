@@ -45,9 +45,9 @@ namespace GameSetting
             return GetSaveName((int)name);
         }
 
-        private static string GetSaveName(int name)
+        private static string GetSaveName(int index)
         {
-            return "config" + name.ToString();
+            return "config" + index.ToString();
         }
 
         private static int[] datas = null;
