@@ -31,9 +31,7 @@ public class SoundManager : MonoBehaviour
 			}
 			else if(startVoiceTime != -1 && Time.time - startVoiceTime >= 1.0f)
 			{
-				// ServerEnd is the end marker of the server section, but it takes the value of
-				// Start_start in the enum.
-				Voice.Play(Voice.List.ServerEnd);
+				Voice.Play(Voice.List.Start_start);
 				startVoiceTime		= -1;
 			}
 		}
