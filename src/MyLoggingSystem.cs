@@ -30,7 +30,7 @@ public class MyLoggingSystem : MonoBehaviour {
 		url += "&name=" + WWW.EscapeURL(name);
 		url += "&eventName=" + WWW.EscapeURL(eventName);
 		url += "&transactionID=" + WWW.EscapeURL(transaction);
-		url += "&version=" + WWW.EscapeURL("2.5.4");
+		url += "&version=" + WWW.EscapeURL(Native.appVersion);
 		url += "&timeStamp=" + WWW.EscapeURL(DateTime.Now.ToString());
 
 		WWW www = new WWW(url);

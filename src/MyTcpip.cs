@@ -251,7 +251,7 @@ public class MyTcpip : MonoBehaviour
                             break;
 
                         case "ALERT":
-                            // Alerts are queued as pairs, first the link then the button text;
+                            // Alerts are queued as pairs, first the title then the message;
                             // Opening dequeues two at a time.
                             AlertQueue.Enqueue(arg[1]);
                             AlertQueue.Enqueue(arg[2]);
@@ -495,7 +495,7 @@ public class MyTcpip : MonoBehaviour
         string name = string.IsNullOrEmpty(Native.MyName()) ? "guest" : Native.MyName();
         string token = string.IsNullOrEmpty(Native.MyToken()) ? "guest" :  Native.MyToken();
         string addInfo = string.Format("os:{0}|ve:{1}|ud:{2}|sp:{3}|{4}",
-                                        Native.MyTerminal(), "2.5.4", Native.MyUdid(), Native.GetAuSmartPassId(), Log.GetLogData());
+                                        Native.MyTerminal(), Native.appVersion, Native.MyUdid(), Native.GetAuSmartPassId(), Log.GetLogData());
         // Guests log in with NEWS, which also carries version; named users use NEWSEX without it.
         string command = name == "guest" ? "NEWS" : "NEWSEX";
         if (command == "NEWS")
