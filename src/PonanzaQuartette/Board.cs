@@ -68,7 +68,7 @@ namespace PonanzaQuartette
             {
                 // 32 marks off-board squares. Every cell starts as one, and the sfen loop then
                 // overwrites the playable squares.
-                square[i] = 32;
+                square[i] = Piece.Wall;
             }
 
             // sfen => square
@@ -164,8 +164,8 @@ namespace PonanzaQuartette
             }
 
             Turn = prevStr == "b" ? Black : White;
-            kingPos[Black] = Array.IndexOf(square, 8);
-            kingPos[White] = Array.IndexOf(square, 24);
+            kingPos[Black] = Array.IndexOf(square, Piece.BK);
+            kingPos[White] = Array.IndexOf(square, Piece.WK);
 
             // 補助リスト作成
             for (int sq = 0; sq < square.Length; sq++)
@@ -173,7 +173,7 @@ namespace PonanzaQuartette
                 int piece = square[sq];
                 if (Piece.ColorIsBlack(piece))
                 {
-                    if (piece == 1)
+                    if (piece == Piece.BP)
                     {
                         PawnList[Black].Add(sq);
                     }
@@ -185,7 +185,7 @@ namespace PonanzaQuartette
 
                 if (Piece.ColorIsWhite(piece))
                 {
-                    if (piece == 17)
+                    if (piece == Piece.WP)
                     {
                         PawnList[White].Add(sq);
                     }
@@ -331,12 +331,12 @@ namespace PonanzaQuartette
             int toKind = move.ToKind();
             int capture = move.Capture();
 
-            if (fromKind == 8)
+            if (fromKind == Piece.BK)
             {
                 kingPos[Black] = to;
             }
 
-            if (fromKind == 24)
+            if (fromKind == Piece.WK)
             {
                 kingPos[White] = to;
             }
@@ -385,7 +385,7 @@ namespace PonanzaQuartette
                 {
                     // Masking with ~8 turns a captured promoted piece back into its base kind, so
                     // it goes into the hand unpromoted. For example, +P (9) becomes P (1).
-                    stand[prev][Piece.Abs(capture) & ~8]++;
+                    stand[prev][Piece.Abs(capture) & ~Piece.PromoteBit]++;
                     if (capture == Piece.Pawn[opp])
                     {
                         PawnList[opp].Remove(to);
@@ -424,12 +424,12 @@ namespace PonanzaQuartette
             int toKind = move.ToKind();
             int capture = move.Capture();
 
-            if (fromKind == 8)
+            if (fromKind == Piece.BK)
             {
                 kingPos[Black] = from;
             }
 
-            if (fromKind == 24)
+            if (fromKind == Piece.WK)
             {
                 kingPos[White] = from;
             }
@@ -478,7 +478,7 @@ namespace PonanzaQuartette
 
                 if (move.IsCapture())
                 {
-                    stand[prev][Piece.Abs(capture) & ~8]--;
+                    stand[prev][Piece.Abs(capture) & ~Piece.PromoteBit]--;
                     if (capture == Piece.Pawn[opp])
                     {
                         PawnList[opp].Add(to);
@@ -694,7 +694,7 @@ namespace PonanzaQuartette
         /// </summary>
         public bool DetectRepetition(int height, out int val)
         {
-            val = -32767;
+            val = Value.NONE;
             for (int ss = Stage - 2; ; ss -= 2)
             {
                 if (ss < 0 || ss < Stage - 20) return false;
@@ -702,7 +702,7 @@ namespace PonanzaQuartette
                 {
                     if (StandKey() == standKeyStack[ss])
                     {
-                        val = height % 2 == 0 ? -30000 : 30000;
+                        val = height % 2 == 0 ? -Value.INF : Value.INF;
                         return true;
                     }
                     else
@@ -729,13 +729,13 @@ namespace PonanzaQuartette
 
                         if (StandInc(StandKey(), standKeyStack[ss], Turn))
                         {
-                            val = 30000;
+                            val = Value.INF;
                             return true;
                         }
                         else
                         if (StandDec(StandKey(), standKeyStack[ss], Turn))
                         {
-                            val = -30000;
+                            val = -Value.INF;
                             return true;
                         }
                         return false;
@@ -883,7 +883,7 @@ namespace PonanzaQuartette
                 }
                 int piece = square[i];
                 // Border squares are skipped, so only the playable squares are printed.
-                if (piece == 32)
+                if (piece == Piece.Wall)
                     continue;
                 str += Piece.String[piece];
             }

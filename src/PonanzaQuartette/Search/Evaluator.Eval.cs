@@ -200,7 +200,7 @@ namespace PonanzaQuartette.Search
                 var piece = pos[sq];
                 // Piece code 8 is entered into White's list only when White is to move, which
                 // matches the 39/38 sizing above.
-                if (piece == 8 && c == Color.White)
+                if (piece == Piece.BK && c == Color.White)
                     Wlist[wi++] = wBoardIndex[piece] + Convert(sq, true, rightHasCastled);
                 else if (piece != 8)
                 {
@@ -212,7 +212,7 @@ namespace PonanzaQuartette.Search
             foreach (var sq in pos.PieceList[Color.White])
             {
                 var piece = pos[sq];
-                if (piece == 24 && c == Color.Black)
+                if (piece == Piece.WK && c == Color.Black)
                     Blist[bi++] = bBoardIndex[Piece.Abs(piece)] + Convert(sq, false, leftHasCastled);
                 else if (piece != 24)
                 {
