@@ -385,14 +385,14 @@ public class PositionManager : MonoBehaviour {
 			pos = InputToVector3 (pos);
 			// Our stand pieces are matched by the snapped input position. Only the first match is
 			// lifted.
-			foreach (PieceObject go in Stand[0]) {
-				if (go.go.transform.position == pos) {
+			foreach (PieceObject standPiece in Stand[0]) {
+				if (standPiece.go.transform.position == pos) {
 					activePieceFrom = 0;
-					activeDropPT = go.pieceType.Substring (0, 2);
+					activeDropPT = standPiece.pieceType.Substring (0, 2);
 					string l_pieceType = activeDropPT + "_L";
-					go.go.SetTexture ("Pieces/" + l_pieceType);
-					go.go.GetComponent<MeshFilter> ().mesh = simpleMesh;
-					go.pieceType = l_pieceType;
+					standPiece.go.SetTexture ("Pieces/" + l_pieceType);
+					standPiece.go.GetComponent<MeshFilter> ().mesh = simpleMesh;
+					standPiece.pieceType = l_pieceType;
 					inputState = InputState.ToSt;
 					// Move strings are read by position: char 0 is the side, 1-2 the from square
 					// (00 for a drop), 3-4 the to square and 5-6 the piece type. Any tags follow
@@ -523,12 +523,12 @@ public class PositionManager : MonoBehaviour {
 		// A lifted stand piece is the one whose type ends in _L. It gets back its atlas mesh and
 		// the shared material.
 		if (activePieceFrom == 0) {
-			foreach (PieceObject go in Stand[0]) {
-				if (go.pieceType [go.pieceType.Length - 1] == 'L') {
-					string newpt = go.pieceType.Substring (0, 2) + "_F";
-					go.pieceType = newpt;
-					go.go.GetComponent<MeshFilter> ().mesh = pieceMesh [newpt];
-					go.go.GetComponent<MeshRenderer>().material = PieceMaterial;
+			foreach (PieceObject standPiece in Stand[0]) {
+				if (standPiece.pieceType [standPiece.pieceType.Length - 1] == 'L') {
+					string newpt = standPiece.pieceType.Substring (0, 2) + "_F";
+					standPiece.pieceType = newpt;
+					standPiece.go.GetComponent<MeshFilter> ().mesh = pieceMesh [newpt];
+					standPiece.go.GetComponent<MeshRenderer>().material = PieceMaterial;
 					break;
 				}
 			}
@@ -547,12 +547,12 @@ public class PositionManager : MonoBehaviour {
 		int fromPos = int.Parse (move.Substring (1, 2));
 		if (fromPos == 0) {
 			string standType = move.Substring (5, 2) + "_F";
-			foreach (PieceObject go in Stand [0]) {
-				if (go.pieceType == standType) {
+			foreach (PieceObject standPiece in Stand [0]) {
+				if (standPiece.pieceType == standType) {
 					standType = move.Substring (5, 2) + "_L";
-					go.go.SetTexture ("Pieces/" + standType);
-					go.go.GetComponent<MeshFilter> ().mesh = simpleMesh;
-					go.pieceType = standType;
+					standPiece.go.SetTexture ("Pieces/" + standType);
+					standPiece.go.GetComponent<MeshFilter> ().mesh = simpleMesh;
+					standPiece.pieceType = standType;
 					return;
 				}
 			}
@@ -632,10 +632,10 @@ public class PositionManager : MonoBehaviour {
 	/// </summary>
 	void StandRefresh(string move, bool capture) {
 		int pieceColor = move [0] == '+' ? 0 : 1;
-		foreach (var go in Stand [pieceColor]) {
-			Destroy (go.go);
-			if (go.counter != null)
-				Destroy (go.counter);
+		foreach (var standPiece in Stand [pieceColor]) {
+			Destroy (standPiece.go);
+			if (standPiece.counter != null)
+				Destroy (standPiece.counter);
 		}
 		Stand [pieceColor].Clear ();
 
@@ -665,24 +665,24 @@ public class PositionManager : MonoBehaviour {
 				continue;
 
 			float size;
-			PieceObject go = new PieceObject ();
-			go.go = Instantiate<GameObject> (Piece);
-			go.go.GetComponent<MeshFilter> ().mesh = pieceMesh [pt];
-			go.go.transform.position = StandPosition (pieceColor, Stand[pieceColor].Count, out size);
-			go.go.transform.localScale *= size;
-			go.pieceType = pt;
+			PieceObject standPiece = new PieceObject ();
+			standPiece.go = Instantiate<GameObject> (Piece);
+			standPiece.go.GetComponent<MeshFilter> ().mesh = pieceMesh [pt];
+			standPiece.go.transform.position = StandPosition (pieceColor, Stand[pieceColor].Count, out size);
+			standPiece.go.transform.localScale *= size;
+			standPiece.pieceType = pt;
 			// A number label is drawn only for stacks of two or more, offset toward the owner's
 			// side.
 			if (count > 1) {
 				float z = pieceColor == 0 ? -0.25f : 0.25f;
-				go.counter = Instantiate<GameObject> (PieceCounter);
-				go.counter.name += count;
-				go.counter.transform.position = go.go.transform.position + new Vector3 (-Mathf.Abs (z), 0.005f, z);
-				var st_counter = go.counter.GetComponent<SpriteText>();
+				standPiece.counter = Instantiate<GameObject> (PieceCounter);
+				standPiece.counter.name += count;
+				standPiece.counter.transform.position = standPiece.go.transform.position + new Vector3 (-Mathf.Abs (z), 0.005f, z);
+				var st_counter = standPiece.counter.GetComponent<SpriteText>();
 				st_counter.Text = count.ToString ();
 				st_counter.SetCharacterSize (0.3f);
 			}
-			Stand [pieceColor].Add (go);
+			Stand [pieceColor].Add (standPiece);
 		}
 	}
 
