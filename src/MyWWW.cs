@@ -24,11 +24,11 @@ public class MyWWW : MonoBehaviour
 	/// </summary>
 	private static HashSet<string> shownTags = new HashSet<string>();
 	/// <summary>
-	/// www and wwwKakoiVoice are always set and cleared together; Update dereferences both when www
+	/// www and wwwVoice are always set and cleared together; Update dereferences both when www
 	/// is non-null.
 	/// </summary>
 	private static WWW www = null;
-	private static WWW wwwKakoiVoice = null;
+	private static WWW wwwVoice = null;
 	public GameObject BaseKakoi;
 	public GameObject BaseTesuji;
 
@@ -102,7 +102,7 @@ public class MyWWW : MonoBehaviour
 	{
 		shownTags.Clear();
 		www = null;
-		wwwKakoiVoice = null;
+		wwwVoice = null;
 		wwwSound = null;
 		soundID = -1;
 	}
@@ -115,21 +115,21 @@ public class MyWWW : MonoBehaviour
 			if (Time.time - lastCastleTime > 3.5f)
 			{
 				www.Dispose();
-				wwwKakoiVoice.Dispose();
+				wwwVoice.Dispose();
 				www = null;
-				wwwKakoiVoice = null;
+				wwwVoice = null;
 			}
 			// error.
-			else if (www.error != null || wwwKakoiVoice.error != null)
+			else if (www.error != null || wwwVoice.error != null)
 			{
 				www.Dispose();
-				wwwKakoiVoice.Dispose();
+				wwwVoice.Dispose();
 				www = null;
-				wwwKakoiVoice = null;
+				wwwVoice = null;
 			}
-			else if( www.isDone && wwwKakoiVoice.isDone )
+			else if( www.isDone && wwwVoice.isDone )
 			{
-				AudioClip audioClip = wwwKakoiVoice.GetAudioClip(false);
+				AudioClip audioClip = wwwVoice.GetAudioClip(false);
 				Voice.PlayOneShot( audioClip );
 
 				GameObject go;
@@ -147,9 +147,9 @@ public class MyWWW : MonoBehaviour
 					go.GetComponent<BlackOut>().Speed *= 2;
 				go.renderer.material.mainTexture = www.texture;
 				www.Dispose();
-				wwwKakoiVoice.Dispose();
+				wwwVoice.Dispose();
 				www = null;
-				wwwKakoiVoice = null;
+				wwwVoice = null;
 			}
 		}
 		
@@ -197,9 +197,9 @@ public class MyWWW : MonoBehaviour
 					lastCastleTime = Time.time;
 					shownTags.Add( effectTag );
 					string fileName = effectTag.Replace( "kakoi_", string.Empty );
-					if (www != null) { www.Dispose(); wwwKakoiVoice.Dispose(); }
+					if (www != null) { www.Dispose(); wwwVoice.Dispose(); }
 					www = new WWW( kakoiUrl + fileName + imageSuffix );
-					wwwKakoiVoice = new WWW( soundKakoiUrl + fileName + soundExtension );
+					wwwVoice = new WWW( soundKakoiUrl + fileName + soundExtension );
 					break;
 				}
 			}
@@ -210,9 +210,9 @@ public class MyWWW : MonoBehaviour
 					shownTags.Add( effectTag );
 					string fileName = effectTag.Replace( "tesuji_", string.Empty );
 					lastCastleTime = Time.time;
-					if (www != null) { www.Dispose(); wwwKakoiVoice.Dispose(); }
+					if (www != null) { www.Dispose(); wwwVoice.Dispose(); }
 					www = new WWW( tesujiUrl + fileName + imageSuffix );
-					wwwKakoiVoice = new WWW( soundTesujiUrl + fileName + soundExtension );
+					wwwVoice = new WWW( soundTesujiUrl + fileName + soundExtension );
 					break;
 				}
 			}
@@ -223,9 +223,9 @@ public class MyWWW : MonoBehaviour
 					shownTags.Add( effectTag );
 					string fileName = effectTag.Replace( "senpou_", string.Empty );
 					lastCastleTime = Time.time;
-					if (www != null) { www.Dispose(); wwwKakoiVoice.Dispose(); }
+					if (www != null) { www.Dispose(); wwwVoice.Dispose(); }
 					www = new WWW( senpouUrl + fileName + imageSuffix );
-					wwwKakoiVoice = new WWW( soundSenpouUrl + fileName + soundExtension );
+					wwwVoice = new WWW( soundSenpouUrl + fileName + soundExtension );
 					break;
 				}
 			}
@@ -236,9 +236,9 @@ public class MyWWW : MonoBehaviour
 					shownTags.Add( effectTag );
 					string fileName = effectTag.Replace( "special_", string.Empty );
 					lastCastleTime = Time.time;
-					if (www != null) { www.Dispose(); wwwKakoiVoice.Dispose(); }
+					if (www != null) { www.Dispose(); wwwVoice.Dispose(); }
 					www = new WWW( specialUrl + fileName + imageSuffix );
-					wwwKakoiVoice = new WWW( soundSpecialUrl + fileName + soundExtension );
+					wwwVoice = new WWW( soundSpecialUrl + fileName + soundExtension );
 					break;
 				}
 			}

@@ -52,7 +52,7 @@ namespace PonanzaQuartette
         public Board()
         {
             string sfen = "lnsgkgsnl/1r5b1/ppppppppp/9/9/9/PPPPPPPPP/1B5R1/LNSGKGSNL";
-            string prevStr = "b";
+            string sideToMove = "b";
             string standStr = string.Empty;
             stand[Black] = new int[8];
             stand[White] = new int[8];
@@ -163,7 +163,7 @@ namespace PonanzaQuartette
                 }
             }
 
-            Turn = prevStr == "b" ? Black : White;
+            Turn = sideToMove == "b" ? Black : White;
             kingPos[Black] = Array.IndexOf(square, Piece.BK);
             kingPos[White] = Array.IndexOf(square, Piece.WK);
 

@@ -30,8 +30,8 @@ namespace PonanzaQuartette.Search
 		/// </summary>
 		public int Full(Board pos, int alpha, int beta, int depth, int height, int nodeType, List<Move> PV, bool doneNull)
 		{
-			(alpha) = Math.Max(Value.MateValue(height), alpha);
-			(beta) = Math.Min(-1 * Value.MateValue(height + 1), beta);
+			alpha = Math.Max(Value.MateValue(height), alpha);
+			beta = Math.Min(-1 * Value.MateValue(height + 1), beta);
 			// The window is first narrowed to mate bounds for this height, so an empty window
 			// returns at once.
 			if(alpha >= beta)return alpha;
@@ -195,8 +195,8 @@ namespace PonanzaQuartette.Search
 		{
 			NodeCount++;
 			
-			(alpha) = Math.Max(Value.MateValue(height), alpha);
-			(beta) =  Math.Min(-1 * Value.MateValue(height + 1), beta);
+			alpha = Math.Max(Value.MateValue(height), alpha);
+			beta = Math.Min(-1 * Value.MateValue(height + 1), beta);
 			if(alpha >= beta)return alpha;
 			
 			Boolean isCheck = pos.InCheck();
