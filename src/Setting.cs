@@ -100,8 +100,7 @@ public class Setting : MonoBehaviour
     }
 
     /// <summary>
-    /// XOR with true flips the flag. It is never persisted, so each run starts with friend mode
-    /// off.
+    /// Flips the flag. It is never persisted, so each run starts with friend mode off.
     /// </summary>
     void SetFriend()
     {
